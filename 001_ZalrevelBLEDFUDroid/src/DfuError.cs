@@ -1,0 +1,28 @@
+namespace Zalrevel.BLE.DFU.Droid
+{
+    /// <summary>
+    /// Plain holder for one error report from the update service; the listener builds one per
+    /// failure and hands it on unchanged.
+    /// </summary>
+    class DfuError
+    {
+        /// <summary>
+        /// DfuService sets NotificationTarget to this activity, so tapping the update notification
+        /// lands here.
+        /// </summary>
+        public DfuError(string deviceAddress, int error, int errorType, string message)
+        {
+            DeviceAddress = deviceAddress;
+            Error = error;
+            ErrorType = errorType;
+            Message = message;
+        }
+
+        public string Message { get; set; }
+
+        public int ErrorType { get; set; }
+
+        public int Error { get; set; }
+        public string DeviceAddress { set; private get; }
+    }
+}

@@ -1,0 +1,23 @@
+using Android.App;
+using Android.Util;
+
+using Zalrevel.Dfu.Droid;
+
+using Java.Lang;
+
+namespace Zalrevel.BLE.DFU.Droid
+{
+    /// <summary>
+    /// The [Service] attribute registers this class in the manifest so the initiator can launch it
+    /// by its Java class.
+    /// </summary>
+    [Service]
+    internal class DfuService : DfuBaseService
+    {
+        /// <summary>
+        /// IsDebug returns false for the base service.
+        /// </summary>
+        protected override bool IsDebug => false;
+        protected override Class NotificationTarget => Class.FromType(typeof(DfuNotificationActivity));
+    }
+}

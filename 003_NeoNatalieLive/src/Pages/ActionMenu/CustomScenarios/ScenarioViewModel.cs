@@ -1,0 +1,62 @@
+using NewbornTraining.Common.Models.Records;
+using Prism.Mvvm;
+
+namespace NeoNatalie.Live.Pages.ActionMenu.CustomScenarios
+{
+    /// <summary>
+    /// Wraps a scenario and keeps its starting title and text, so HasChanged can compare against
+    /// them.
+    /// </summary>
+    public class ScenarioViewModel : BindableBase
+    {
+        private string _title;
+        private readonly string _originalTitle;
+        private string _text;
+        private readonly string _originalText;
+
+        public ScenarioViewModel(CustomScenarioDescription scenario)
+        {
+            ScenarioDescription = scenario;
+            var title = scenario.Title;
+            // new string(char[]) throws on a null title or text, and scenarios made by
+            // AddScenarioClicked set neither.
+            _originalTitle = new string(title);
+            Title = title;
+
+            var text = scenario.Text;
+            _originalText = new string(text);
+            Text = scenario.Text;
+        }
+
+        public CustomScenarioDescription ScenarioDescription { get; }
+
+        /// <summary>
+        /// Ordinal comparison, so a case-only edit counts as a change, and editing back to the
+        /// original clears the flag.
+        /// </summary>
+        public bool HasChanged => Title != _originalTitle || Text != _originalText;
+
+        public string Title
+        {
+            get => _title;
+            set
+            {
+                _title = value;
+                RaisePropertyChanged();
+                // HasChanged is computed, so each setter raises it for bindings to refresh.
+                RaisePropertyChanged(nameof(HasChanged));
+            }
+        }
+
+        public string Text
+        {
+            get => _text;
+            set
+            {
+                _text = value;
+                RaisePropertyChanged();
+                RaisePropertyChanged(nameof(HasChanged));
+            }
+        }
+    }
+}

@@ -1,0 +1,13 @@
+namespace NewbornTraining.Common.Models.Enums
+{
+    /// <summary>
+    /// Stored per record in StorageStatus.
+    /// </summary>
+    public enum CloudStatus
+    {
+        NotPosted,
+        Synced,
+        UpdatedLocally,
+        Disabled
+    }
+}

@@ -1,0 +1,8 @@
+namespace NewbornTraining.Common.Models.Enums
+{
+    public enum HeadTilt
+    {
+        NoHeadTilt = 1,
+        HeadTilt = 2
+    }
+}

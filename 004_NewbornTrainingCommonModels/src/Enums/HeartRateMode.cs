@@ -1,0 +1,8 @@
+namespace NewbornTraining.Common.Models.Enums
+{
+    public enum HeartRateMode
+    {
+        Low = 1,
+        Normal = 2
+    }
+}

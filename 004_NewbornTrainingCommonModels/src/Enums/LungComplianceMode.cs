@@ -1,0 +1,8 @@
+namespace NewbornTraining.Common.Models.Enums
+{
+    public enum LungComplianceMode
+    {
+        Normal = 1,
+        Stiff = 2
+    }
+}

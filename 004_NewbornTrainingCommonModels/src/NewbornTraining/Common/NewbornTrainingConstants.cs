@@ -1,0 +1,18 @@
+using System;
+
+namespace NewbornTraining.Common
+{
+    public static class NewbornTrainingConstants
+    {
+        /// <summary>
+        /// Name marks older firmware, but the shown code never reads this factor; SessionSummary
+        /// stores its own VentilationPressureScaleDownFactor per session.
+        /// </summary>
+        public const int VentilationPressureScaleDownFactor_OldFirmware = 1000;
+        /// <summary>
+        /// Timing compares firmware against this: only versions strictly greater get 20 ms between
+        /// samples, so this version itself still gets 10 ms.
+        /// </summary>
+        public static readonly Version LastVersionWith10MillisecondsBetweenSamples = new Version(0, 1, 12, 00);
+    }
+}
