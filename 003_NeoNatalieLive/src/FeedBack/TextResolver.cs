@@ -24,11 +24,11 @@ namespace NeoNatalie.Live.FeedBack
         {
             switch (patientCase)
             {
-                case PatientCase.One:
+                case PatientCase.Normal:
                     return AppResources.Normal;
-                case PatientCase.Two: case PatientCase.Three: case PatientCase.Four:
+                case PatientCase.LowHeartRate: case PatientCase.StiffLungs: case PatientCase.LowHeartRateAndStiffLungs:
                     return AppResources.Low;
-                case PatientCase.Five:
+                case PatientCase.Random:
                     // Case Five deliberately shows an unknown value rather than a localized word.
                     return "?";
                 default:
@@ -46,13 +46,13 @@ namespace NeoNatalie.Live.FeedBack
         {
             switch (patientCase)
             {
-                case PatientCase.One: case PatientCase.Two:
+                case PatientCase.Normal: case PatientCase.LowHeartRate:
                     return AppResources.Quick;
-                case PatientCase.Three:
+                case PatientCase.StiffLungs:
                     return AppResources.Moderate;
-                case PatientCase.Four:
+                case PatientCase.LowHeartRateAndStiffLungs:
                     return AppResources.Slow;
-                case PatientCase.Five:
+                case PatientCase.Random:
                     return AppResources.Unknown;
                 default:
                     // This message names heart rate, although this method maps the response
@@ -65,11 +65,11 @@ namespace NeoNatalie.Live.FeedBack
         {
             switch (patientCase)
             {
-                case PatientCase.One: case PatientCase.Two:
+                case PatientCase.Normal: case PatientCase.LowHeartRate:
                     return AppResources.Normal;
-                case PatientCase.Three: case PatientCase.Four:
+                case PatientCase.StiffLungs: case PatientCase.LowHeartRateAndStiffLungs:
                     return AppResources.Difficult;
-                case PatientCase.Five:
+                case PatientCase.Random:
                     return "?";
                 default:
                     throw new Exception($"Missing lung text for {patientCase}");
@@ -84,7 +84,7 @@ namespace NeoNatalie.Live.FeedBack
             if (isImprovement && !string.IsNullOrEmpty(baseText))
             {
                 // "Well done" is dropped entirely when an improvement is already being praised.
-                if (feedback == Feedback.WellDone)
+                if (feedback == Feedback.Ok)
                     return string.Empty;
                 
                 // The first letter is lowercased so the hint reads on naturally after the prefix.
@@ -98,21 +98,21 @@ namespace NeoNatalie.Live.FeedBack
         {
             switch (feedback)
             {
-                case Feedback.HeadTilt:
+                case Feedback.ForgotHeadTilt:
                     return AppResources.HintForgotHeadTilt;
-                case Feedback.VentilationSufficientPressure:
+                case Feedback.OpeningVentilationsSufficientPressure:
                     return AppResources.HintOpeningVentilationsSufficientPressure;
-                case Feedback.VentilationTimeTooShort:
+                case Feedback.NotEnoughVentilationTime:
                     return AppResources.HintNotEnoughVentilationTime;
                 case Feedback.MaskLeakage:
                     return AppResources.HintMaskLeakage;
-                case Feedback.PopOffValveNotFullyClosed:
+                case Feedback.PopOffBlocked:
                     return AppResources.HintPopOffBlocked;
-                case Feedback.VentilationsPpmTooFast:
+                case Feedback.VentilationRateTooHigh:
                     return AppResources.HintVentilationRateTooHigh;
-                case Feedback.VentilationsPpmTooSlow:
+                case Feedback.VentilationRateTooLow:
                     return AppResources.HintVentilationRateTooLow;
-                case Feedback.WellDone:
+                case Feedback.Ok:
                     return AppResources.WellDone;
                 default:
                     return string.Empty;
@@ -123,22 +123,22 @@ namespace NeoNatalie.Live.FeedBack
         {
             switch (previous)
             {
-                case Feedback.HeadTilt: 
+                case Feedback.ForgotHeadTilt: 
                     return AppResources.ImprovementForgotHeadTilt;
-                case Feedback.VentilationSufficientPressure: 
+                case Feedback.OpeningVentilationsSufficientPressure: 
                     return AppResources.ImprovementOpeningVentilationsSufficientPressure;
-                case Feedback.VentilationTimeTooShort: 
+                case Feedback.NotEnoughVentilationTime: 
                     return AppResources.ImprovementNotEnoughVentilationTime;
                 case Feedback.MaskLeakage: 
                     return AppResources.ImprovementMaskLeakage;
-                case Feedback.PopOffValveNotFullyClosed: 
+                case Feedback.PopOffBlocked: 
                     return AppResources.ImprovementPopOffBlocked;
-                case Feedback.VentilationsPpmTooFast: 
+                case Feedback.VentilationRateTooHigh: 
                     return AppResources.ImprovementVentilationRate;
-                case Feedback.VentilationsPpmTooSlow: 
+                case Feedback.VentilationRateTooLow: 
                     // Too-fast and too-slow rates share the same improvement compliment.
                     return AppResources.ImprovementVentilationRate;
-                case Feedback.WellDone: 
+                case Feedback.Ok: 
                     return AppResources.WellDone;
                 default:
                     return string.Empty;
@@ -155,7 +155,7 @@ namespace NeoNatalie.Live.FeedBack
                     return AppResources.ActionDryStimulate;
                 case ActionType.Suction:
                     return AppResources.ActionSuction;
-                case ActionType.Ventilate:
+                case ActionType.Ventilation:
                     return AppResources.ActionVentilation;
                 case ActionType.ImproveVentilation:
                     return AppResources.ActionImproveVentilation;
@@ -177,7 +177,7 @@ namespace NeoNatalie.Live.FeedBack
                     return AppResources.ActionCallForHelp;
                 case ActionType.RepositionHead:
                     return AppResources.ActionRepositionHead;
-                case ActionType.OpenMouth:
+                case ActionType.OpenTheMouth:
                     return AppResources.ActionOpenMouth;
                 case ActionType.IncreasePressure:
                     return AppResources.ActionIncreasePressure;
@@ -203,9 +203,9 @@ namespace NeoNatalie.Live.FeedBack
             {
                 case CombinedAirwayStatus.NoHeadTilt:
                     return AppResources.AnnotationNoHeadTilt;
-                case CombinedAirwayStatus.Closed:
+                case CombinedAirwayStatus.ClosedAirway:
                     return AppResources.AnnotationClosedAirway;
-                case CombinedAirwayStatus.Open:
+                case CombinedAirwayStatus.OpenAirway:
                     return AppResources.AnnotationOpenAirway;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(status), status, null);
@@ -216,18 +216,18 @@ namespace NeoNatalie.Live.FeedBack
         {
             switch (patientCase)
             {
-                case PatientCase.One:
+                case PatientCase.Normal:
                     return AppResources.SkillIntroductionPatientCase1;
-                case PatientCase.Two:
+                case PatientCase.LowHeartRate:
                     return AppResources.SkillIntroductionPatientCase2;
-                case PatientCase.Three:
+                case PatientCase.StiffLungs:
                     return AppResources.SkillIntroductionPatientCase3;
-                case PatientCase.Four:
+                case PatientCase.LowHeartRateAndStiffLungs:
                     return AppResources.SkillIntroductionPatientCase4;
                 case PatientCase.Random:
                     return AppResources.SkillIntroductionPatientCaseRandom;
                 // None and Five have no tip and throw.
-                case PatientCase.None:
+                case PatientCase.NotSelected:
                 default:
                     throw new ArgumentOutOfRangeException(nameof(patientCase), patientCase, null);
             }
@@ -246,7 +246,7 @@ namespace NeoNatalie.Live.FeedBack
             {
                 // On timeout, "well done" is replaced by the intro alone. Any other hint follows
                 // the intro and the next-time phrase.
-                if (newFeedback == Feedback.WellDone)
+                if (newFeedback == Feedback.Ok)
                     nextTime = AppResources.TimeoutMessageIntro;
                 else
                     nextTime = AppResources.TimeoutMessageIntro + AppResources.TimeoutMessageNextTime + nextTime;

@@ -109,14 +109,14 @@ namespace NeoNatalie.Live.FirmwareUpdate
         {
             switch (dfuState)
             {
-                case DfuState.Completed:
+                case DfuState.DfuCompleted:
                     FinishAndCleanupOldEventHandlers();
                     // The adapter is reset after both completion and abort, before subscribers are
                     // notified.
                     _platformFirmwareUpgrader.ResetAdapter();
                     DfuSuccess?.Invoke(this, EventArgs.Empty);
                     break;
-                case DfuState.Aborted:
+                case DfuState.DfuAborted:
                     FinishAndCleanupOldEventHandlers();
                     _platformFirmwareUpgrader.ResetAdapter();
                     // An abort is reported to subscribers as an error with the text "Cancelled".

@@ -177,7 +177,7 @@ namespace NeoNatalie.Live.Manikin
 
                 await _commandCharacteristic.WriteAsync(new[]
                 {
-                    (byte) BLEConstants.Communication.ManikinCommand.SetPatientCase, (byte) case1
+                    (byte) BLEConstants.Communication.ManikinCommand.SelectPatientCase, (byte) case1
                 });
             }
             else
@@ -186,7 +186,7 @@ namespace NeoNatalie.Live.Manikin
 
                 // Case 3 overrides the challenge's heart-rate mode with a fixed 160 on older
                 // firmware.
-                if (challenge.ActualPatientCase == PatientCase.Case3)
+                if (challenge.ActualPatientCase == PatientCase.StiffLungs)
                     heartRateMode = HeartRateMode.FixedHeartRate160;
 
                 await _heartRateCharacteristic.WriteAsync(new byte[] {(byte) heartRateMode});
@@ -198,13 +198,13 @@ namespace NeoNatalie.Live.Manikin
         {
             switch (patientCase)
             {
-                case PatientCase.Case1:
+                case PatientCase.Normal:
                     return BLEConstants.Communication.ManikinPatientCase.Case1;
-                case PatientCase.Case2:
+                case PatientCase.LowHeartRate:
                     return BLEConstants.Communication.ManikinPatientCase.Case2;
-                case PatientCase.Case3:
+                case PatientCase.StiffLungs:
                     return BLEConstants.Communication.ManikinPatientCase.Case3;
-                case PatientCase.Case4:
+                case PatientCase.LowHeartRateAndStiffLungs:
                     return BLEConstants.Communication.ManikinPatientCase.Case4;
                 default:
                     // Any PatientCase outside Case1 to Case4 throws here, before anything is
@@ -230,7 +230,7 @@ namespace NeoNatalie.Live.Manikin
         {
             var command = doOpen
                 ? BLEConstants.Communication.ManikinCommand.OpenAirway
-                : BLEConstants.Communication.ManikinCommand.CloseAirWay;
+                : BLEConstants.Communication.ManikinCommand.CloseAirway;
 
             return WriteCommand(command);
         }

@@ -3,6 +3,8 @@ using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using NeoNatalie.Live.Localization;
 using NeoNatalie.Live.Styles;
+using Application = Xamarin.Forms.Application;
+using NavigationPage = Xamarin.Forms.NavigationPage;
 
 namespace NeoNatalie.Live.Pages
 {

@@ -78,14 +78,14 @@ namespace NeoNatalie.Live.Services
 
             var learner = Participants.First();
 
-            // PatientCase.All has no per-learner date and falls into the throwing branch here.
+            // PatientCase.NotSelected has no per-learner date and falls into the throwing branch here.
             return patientCase switch
             {
-                PatientCase.RandomPatientCase => learner.LastTrainingLevelRandom,
-                PatientCase.Level1 => learner.LastTrainingLevelOne,
-                PatientCase.Level2 => learner.LastTrainingLevelTwo,
-                PatientCase.Level3 => learner.LastTrainingLevelThree,
-                PatientCase.Level4 => learner.LastTrainingLevelFour,
+                PatientCase.Random => learner.LastTrainingLevelRandom,
+                PatientCase.Normal => learner.LastTrainingLevelOne,
+                PatientCase.LowHeartRate => learner.LastTrainingLevelTwo,
+                PatientCase.StiffLungs => learner.LastTrainingLevelThree,
+                PatientCase.LowHeartRateAndStiffLungs => learner.LastTrainingLevelFour,
                 _ => throw new ArgumentOutOfRangeException(nameof(patientCase), patientCase, null)
             };
         }
@@ -103,23 +103,23 @@ namespace NeoNatalie.Live.Services
             {
                 switch (patientCase)
                 {
-                    case PatientCase.RandomPatientCase:
+                    case PatientCase.Random:
                         learner.LastTrainingLevelRandom = completedAt;
                         break;
-                    case PatientCase.Level1:
+                    case PatientCase.Normal:
                         learner.LastTrainingLevelOne = completedAt;
                         break;
-                    case PatientCase.Level2:
+                    case PatientCase.LowHeartRate:
                         learner.LastTrainingLevelTwo = completedAt;
                         break;
-                    case PatientCase.Level3:
+                    case PatientCase.StiffLungs:
                         learner.LastTrainingLevelThree = completedAt;
                         break;
-                    case PatientCase.Level4:
+                    case PatientCase.LowHeartRateAndStiffLungs:
                         learner.LastTrainingLevelFour = completedAt;
                         break;
                     // All is accepted but stamps no level; the learner is still saved unchanged.
-                    case PatientCase.All:
+                    case PatientCase.NotSelected:
                         break;
                     default:
                         throw new ArgumentOutOfRangeException(nameof(patientCase), patientCase, null);

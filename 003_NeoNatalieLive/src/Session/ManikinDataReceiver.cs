@@ -108,7 +108,7 @@ namespace NeoNatalie.Live.Session
         private bool ShouldRegisterManikinData()
         {
             //Must not write data before first ventilation is detected if doing skills
-            return _session.TrainingType != TrainingType.TrainSkills || _firstVentilationHasOccured;
+            return _session.TrainingType != TrainingType.VentilationOnly || _firstVentilationHasOccured;
         }
 
         private void ManikinOnAirwayStatusReceived(object sender, ManikinAirwayStatus manikinAirwayStatus)
@@ -130,19 +130,19 @@ namespace NeoNatalie.Live.Session
 
         private CombinedAirwayStatus GetOverallAirwayStatus(ManikinAirwayStatus manikinAirwayStatus)
         {
-            // A bad head tilt outranks the valve state, so a bad tilt with an open valve still
-            // gives NOT_OK.
-            if (manikinAirwayStatus.HeadTilt == HeadTilt.Bad)
+            // A missing head tilt outranks the valve state, so no tilt with an open valve still
+            // gives NoHeadTilt.
+            if (manikinAirwayStatus.HeadTilt == HeadTilt.NoHeadTilt)
             {
-                return CombinedAirwayStatus.NOT_OK; //Both airway valve error+head tilt combined = NOT_OK
+                return CombinedAirwayStatus.NoHeadTilt;
             }
 
             if (manikinAirwayStatus.AirwayValveStatus == AirwayValveStatus.Open)
             {
-                return CombinedAirwayStatus.AIRWAY_VALVE_ERROR;
+                return CombinedAirwayStatus.OpenAirway;
             }
 
-            return CombinedAirwayStatus.OK;
+            return CombinedAirwayStatus.ClosedAirway;
         }
 
         /// <summary>

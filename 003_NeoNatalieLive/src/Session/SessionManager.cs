@@ -3,7 +3,6 @@ using NeoNatalie.Live.PlatformImplementations;
 using NeoNatalie.Live.Services;
 using NewbornTraining.Common.Models.BusinessLogic;
 using NewbornTraining.Common.Models.Enums;
-using NewbornTraining.Common.Models.Extensions;
 using NewbornTraining.Common.Models.Records;
 using AsyncAwaitBestPractices;
 using Zalrevel.BLE;
@@ -37,11 +36,11 @@ namespace NeoNatalie.Live.Session
 
         public TrainingType SelectedTrainingType { get; private set; }
 
-        public bool IsScenarioSession => SelectedTrainingType != TrainingType.TrainSkills;
+        public bool IsScenarioSession => SelectedTrainingType != TrainingType.VentilationOnly;
 
-        public bool IsSkillSession => SelectedTrainingType == TrainingType.TrainSkills;
+        public bool IsSkillSession => SelectedTrainingType == TrainingType.VentilationOnly;
 
-        public bool ManikinIsRelevant => SelectedTrainingType != TrainingType.TrainWithoutManikin;
+        public bool ManikinIsRelevant => SelectedTrainingType != TrainingType.ScenarioWithoutManikin;
 
         public Manikin.Manikin CurrentManikin { get; private set; }
 
@@ -62,11 +61,11 @@ namespace NeoNatalie.Live.Session
             SelectedTrainingType = trainingType;
             // Manikin sessions default to the Stabilize case; training without a manikin has no
             // challenge.
-            SelectedPatientCase = ManikinIsRelevant ? PatientCase.Stabilize : PatientCase.NoChallenge;
+            SelectedPatientCase = ManikinIsRelevant ? PatientCase.Normal : PatientCase.NotSelected;
             SelectedScenarioDescription = null;
             Summary = null;
             IsNewDebrief = true;
-            PreviousFeedback = Feedback.Unknown;
+            PreviousFeedback = Feedback.NotApplicable;
             // Each new session starts disconnected; a manikin must be connected again before
             // StartSession.
             ClearSelectedManikin();
@@ -107,7 +106,7 @@ namespace NeoNatalie.Live.Session
             };
 
             // If General Training we don't want a challenge. Otherwise we want a challenge with the corresponding case:
-            if (SelectedPatientCase != PatientCase.NoChallenge)
+            if (SelectedPatientCase != PatientCase.NotSelected)
             {
                 Summary.Challenge = new Challenge(SelectedPatientCase);
             }
@@ -162,7 +161,7 @@ namespace NeoNatalie.Live.Session
 
         public Task OpenOrCloseAirValveAsync(bool doOpen)
         {
-            AddScenarioAction(doOpen ? ActionType.OpenValve : ActionType.CloseValve);
+            AddScenarioAction(doOpen ? ActionType.LungsOpened : ActionType.LungsClosed);
             // The action is logged before the manikin command, so it is recorded even if the
             // command fails.
             return CurrentManikin.OpenOrCloseAirValve(doOpen);
@@ -211,14 +210,14 @@ namespace NeoNatalie.Live.Session
             // did not time out.
             if (Summary.Challenge.ActualPatientCase != PreviousActualPatientCase || Summary.VentilationTrainingSummary.SessionTimedOut.GetValueOrDefault())
             {
-                Summary.Improvement = Feedback.Unknown;
+                Summary.Improvement = Feedback.NotApplicable;
             }
             else
             {
                 bool isImprovement = FeedBackProvider.IsImprovement(PreviousFeedback, Summary.Feedback);
                 // Example: an earlier poor round followed by a better one stores the earlier
                 // feedback as the improvement.
-                Summary.Improvement = isImprovement ? PreviousFeedback : Feedback.Unknown; //Can only have feedback on improvement, and that is what it was in the PREVIOUS round
+                Summary.Improvement = isImprovement ? PreviousFeedback : Feedback.NotApplicable; //Can only have feedback on improvement, and that is what it was in the PREVIOUS round
             }
 
             //Update internal values
@@ -241,7 +240,7 @@ namespace NeoNatalie.Live.Session
 
         public Task ForceEndSession()
         {
-            AddScenarioAction(ActionType.AbortScenario);
+            AddScenarioAction(ActionType.Timeout);
 
             if(!ManikinIsRelevant)
             {

@@ -3,6 +3,7 @@ namespace NewbornTraining.Common.Models.Enums
     public enum HeartRateMode
     {
         Low = 1,
-        Normal = 2
+        Normal = 2,
+        FixedHeartRate160 = 3
     }
 }

@@ -18,7 +18,7 @@ namespace NeoNatalie.Live.Images.Activities
 		    CheckHeartRate = GetImageSource(nameSpace, "check_hr");
 		    ClampCord = GetImageSource(nameSpace, "clamp_cord");
 		    // The "crying" file backs the Breathing property, which is public and also returned
-		    // for ActionType.Crying.
+		    // for ActionType.Breathing.
 		    Breathing = GetImageSource(nameSpace, "crying");
 		    DryStimulate = GetImageSource(nameSpace, "dry_stimulate");
 		    ImproveVentilation = GetImageSource(nameSpace, "improve_ventilation");
@@ -46,7 +46,7 @@ namespace NeoNatalie.Live.Images.Activities
 					return CheckHeartRate;
 				case ActionType.ClampCord:
 					return ClampCord;
-				case ActionType.Crying:
+				case ActionType.Breathing:
 					return Breathing;
 				case ActionType.DryStimulate:
 					return DryStimulate;
@@ -66,11 +66,11 @@ namespace NeoNatalie.Live.Images.Activities
 					return CallForHelp;
 				// Enum names and property names differ here and for
 				// OpenMouthAndCheckForAbnormalities, so match by case, not by name.
-				case ActionType.ConsiderAlternativeAirway:
+				case ActionType.AlternativeAirway:
 					return AlternativeAirway;
 				case ActionType.IncreasePressure:
 					return IncreasePressure;
-				case ActionType.OpenMouthAndCheckForAbnormalities:
+				case ActionType.OpenTheMouth:
 					return OpenMouth;
 				case ActionType.RepositionHead:
 					return RepositionHead;

@@ -32,7 +32,7 @@ namespace NeoNatalie.Live.Images.Icons
             {
                 case CloudStatus.NotPosted: return NotPostedIcon;
                 case CloudStatus.Synced: return SyncedIcon;
-                case CloudStatus.UpdatedLocal: return UpdatedLocallyIcon;
+                case CloudStatus.UpdatedLocally: return UpdatedLocallyIcon;
             }
 
             // Reached for any value outside the three listed cases, including an undefined cast

@@ -1,8 +1,8 @@
-using NeoNatalie.Live.Pages.Base;
 
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.Xaml;
+using NavigationPage = Xamarin.Forms.NavigationPage;
 
 namespace NeoNatalie.Live.Pages.LandingPage
 {

@@ -12,7 +12,7 @@ using Xamarin.Forms;
 
 namespace NeoNatalie.Live.Pages.LandingPage
 {
-    public class LandingPageViewModel : BasePageViewModel
+    public partial class LandingPageViewModel : BasePageViewModel
     {
         /// <summary>
         /// Action sheet labels map to page names; the chosen label is looked up here, so each label
@@ -75,9 +75,9 @@ namespace NeoNatalie.Live.Pages.LandingPage
         /// Each read builds a new command, so a binding gets a fresh instance each time it reads
         /// the property.
         /// </summary>
-        public AsyncCommand NavigateToIndividualSkillTraining => GetGotoLearnersPageCommand(TrainingType.IndividualSkills);
+        public AsyncCommand NavigateToIndividualSkillTraining => GetGotoLearnersPageCommand(TrainingType.VentilationOnly);
 
-        public AsyncCommand NavigateToScenarioTeamTraining => GetGotoLearnersPageCommand(TrainingType.Scenario);
+        public AsyncCommand NavigateToScenarioTeamTraining => GetGotoLearnersPageCommand(TrainingType.ScenarioWithManikin);
 
         public AsyncCommand ShowMenu { get; }
 

@@ -32,7 +32,7 @@ namespace NeoNatalie.Live.Pages.Training
             SelectedLearnerHeader = learnerService.GetLearnersHeader();
 
             // NotSet means no case was chosen, and SelectedPatientCase then stays null.
-            if (sessionManager.SelectedPatientCase != NewbornTraining.Common.Models.Enums.PatientCase.NotSet)
+            if (sessionManager.SelectedPatientCase != NewbornTraining.Common.Models.Enums.PatientCase.NotSelected)
             {
                 SelectedPatientCase = new PatientCaseControlViewModel(sessionManager.IsScenarioSession, sessionManager.SelectedPatientCase);
             }

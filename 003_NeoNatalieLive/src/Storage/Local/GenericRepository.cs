@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using NeoNatalie.Live.Services;
 using NewbornTraining.Common.Models;
 using NewbornTraining.Common.Models.Enums;
-using NewbornTraining.Common.Models.Extensions;
 using NewbornTraining.Common.Models.Interfaces;
 using SQLite;
 using Xamarin.Essentials;
@@ -66,7 +65,7 @@ namespace NeoNatalie.Live.Storage.Local
 	    private void Insert(T content)
 	    {
 		    var dbo = ToDbo(content);
-		    dbo.CloudStatus = CloudStatus.Pending;
+		    dbo.CloudStatus = CloudStatus.NotPosted;
 		    dbo.Inserted = Now();
 		    _connection.InsertAsync(dbo);
 	    }
@@ -77,7 +76,7 @@ namespace NeoNatalie.Live.Storage.Local
 		    dbo.Updated = Now();
 		    // A record that was already synced becomes Modified so the edit is uploaded again,
 		    // while Pending, Modified and RemovedByUser keep their state.
-		    dbo.CloudStatus = existingDbo.CloudStatus == CloudStatus.Synced ? CloudStatus.Modified : existingDbo.CloudStatus;
+		    dbo.CloudStatus = existingDbo.CloudStatus == CloudStatus.Synced ? CloudStatus.UpdatedLocally : existingDbo.CloudStatus;
 		    return await _connection.UpdateAsync(dbo) == 1;
 	    }
 
@@ -88,7 +87,7 @@ namespace NeoNatalie.Live.Storage.Local
 		    // Server data is taken as already synced, except a record the server reports as
 		    // disabled, which is kept as RemovedByUser. InsertOrReplace creates the row or
 		    // overwrites the local one.
-		    dbo.CloudStatus = dbo.Disabled != null ? CloudStatus.RemovedByUser : CloudStatus.Synced;
+		    dbo.CloudStatus = dbo.Disabled != null ? CloudStatus.Disabled : CloudStatus.Synced;
 		    return await _connection.InsertOrReplaceAsync(dbo) == 1;
 	    }
 
@@ -101,7 +100,7 @@ namespace NeoNatalie.Live.Storage.Local
 			    item.Owner = newOwner;
 			    // Reassigned rows go back to Pending so they are uploaded again under the new
 			    // owner. Returns the number of rows updated, which is 0 when no row matches.
-			    item.CloudStatus = CloudStatus.Pending;
+			    item.CloudStatus = CloudStatus.NotPosted;
 		    }
 
 		    return await _connection.UpdateAllAsync(items);
@@ -128,7 +127,7 @@ namespace NeoNatalie.Live.Storage.Local
 			    return false;
 
 		    dbo.Disabled = Now();
-		    dbo.CloudStatus = CloudStatus.RemovedByUser;
+		    dbo.CloudStatus = CloudStatus.Disabled;
 		    return await _connection.UpdateAsync(dbo) == 1;
 	    }
 
@@ -138,7 +137,7 @@ namespace NeoNatalie.Live.Storage.Local
 		    if (dbo == null)
 			    return false;
 		    // Only Pending records can be disabled. An unknown id returns false.
-		    return dbo.CloudStatus == CloudStatus.Pending;
+		    return dbo.CloudStatus == CloudStatus.NotPosted;
 	    }
 
 	    public Task<List<TD>> GetAllWhere(Expression<Func<TD, bool>> predicate)

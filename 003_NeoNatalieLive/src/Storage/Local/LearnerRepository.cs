@@ -32,7 +32,7 @@ namespace NeoNatalie.Live.Storage.Local
         {
             // Learners marked for deletion stay in the table until sync removes them, so they are
             // hidden here.
-            return (await GetAllWhere(l => l.Owner == owner && l.CloudStatus != SyncStatus.MarkedForDeletion)).Select(FromDbo).ToList();
+            return (await GetAllWhere(l => l.Owner == owner && l.CloudStatus != CloudStatus.Disabled)).Select(FromDbo).ToList();
         }
 
         public async Task<bool> SaveLearner(Learner learner)
@@ -53,7 +53,7 @@ namespace NeoNatalie.Live.Storage.Local
         {
             // The learner's own id is excluded so renaming a learner to its current name still
             // saves.
-            return (await GetAllWhere(l => l.Owner == owner && l.LearnerId != learner && l.CloudStatus != SyncStatus.MarkedForDeletion)).Any(l => NameEqual(l.Name, name));
+            return (await GetAllWhere(l => l.Owner == owner && l.LearnerId != learner && l.CloudStatus != CloudStatus.Disabled)).Any(l => NameEqual(l.Name, name));
         }
 
         private bool NameEqual(string name1, string name2)

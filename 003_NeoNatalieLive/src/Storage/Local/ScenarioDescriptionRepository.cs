@@ -27,7 +27,7 @@ namespace NeoNatalie.Live.Storage.Local
         public async Task<List<CustomScenarioDescription>> GetRelevantScenariosForOwner(Guid owner)
         {
             // Scenarios marked for deletion are left out, matching the learner listing.
-            return (await GetAllWhere(l => l.Owner == owner && l.CloudStatus != SyncStatus.MarkedForDeletion)).Select(FromDbo).ToList();
+            return (await GetAllWhere(l => l.Owner == owner && l.CloudStatus != CloudStatus.Disabled)).Select(FromDbo).ToList();
         }
     }
 }

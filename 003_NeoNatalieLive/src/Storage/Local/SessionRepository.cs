@@ -22,7 +22,7 @@ namespace NeoNatalie.Live.Storage.Local
 
         public async Task<SessionSummary> GetSummaryById(Guid sessionId)
         {
-            StorageWrapper<SessionSummary, SessionDbo> storageWrapper = await GetById(sessionId);
+            SessionDbo storageWrapper = await GetById(sessionId);
             // Instance is deserialized from the stored blob each time it is read.
             return storageWrapper.Instance;
         }

@@ -15,7 +15,7 @@ namespace NeoNatalie.Live.Pages.ActionMenu.SessionQueue
 
 		protected override void OnAppearing()
 		{
-			SetupNavigationBarAndBackground(BaseContentPage.PageType.Other, false);
+			SetupNavigationBarAndBackground(PageType.Other, false);
 			
 			base.OnAppearing();
 		}

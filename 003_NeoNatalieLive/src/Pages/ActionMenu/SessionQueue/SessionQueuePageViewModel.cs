@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using NeoNatalie.Live.Localization;
-using NeoNatalie.Live.Pages.Debrief;
 using NeoNatalie.Live.Services;
 using NeoNatalie.Live.Session;
 using NeoNatalie.Live.Storage.Local;

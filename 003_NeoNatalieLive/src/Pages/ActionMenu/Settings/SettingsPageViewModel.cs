@@ -5,7 +5,6 @@ using AsyncAwaitBestPractices.MVVM;
 using NeoNatalie.Live.Controls;
 using NeoNatalie.Live.Localization;
 using NeoNatalie.Live.PlatformImplementations;
-using NeoNatalie.Live.Resources.App;
 using NeoNatalie.Live.Services;
 using NeoNatalie.Live.Session;
 using NeoNatalie.Live.Storage;

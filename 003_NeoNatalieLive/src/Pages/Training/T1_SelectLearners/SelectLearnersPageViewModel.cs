@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using AsyncAwaitBestPractices;
 using AsyncAwaitBestPractices.MVVM;
 using NeoNatalie.Live.Localization;
-using NeoNatalie.Live.Models.TransferObjects;
 using NeoNatalie.Live.PlatformImplementations;
 using NeoNatalie.Live.Services;
 using NeoNatalie.Live.Session;
@@ -77,7 +76,7 @@ namespace NeoNatalie.Live.Pages.Training.T1_SelectLearners
 			get
 			{
 				var selected = _allLearners.Where(l => l.Selected).Select(l => l.Learner).ToList();
-				return !selected.Any() ? AppResources.NoLearnersSelected : $"{AppResources.SelectedLearners} {selected.GetNames()}";
+				return !selected.Any() ? AppResources.NoLearnersSelected : $"{AppResources.SelectedLearners} {LearnerService.GetNames(selected)}";
 			}
 		}
 

@@ -2,7 +2,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 using NeoNatalie.Live.Session;
-using NeoNatalie.Live.Utilities;
 
 using Microsoft.AppCenter.Analytics;
 

@@ -9,7 +9,7 @@ using Zalrevel.BLE;
 using NeoNatalie.Live.FirmwareUpdate;
 using NeoNatalie.Live.Localization;
 using NeoNatalie.Live.Manikin;
-using NeoNatalie.Live.Pages.Debrief;
+using NeoNatalie.Live.Pages.Training.T3_SelectPreBrief;
 using NeoNatalie.Live.Services;
 using NeoNatalie.Live.Session;
 using NewbornTraining.Common.Models.Enums;
@@ -112,7 +112,7 @@ namespace NeoNatalie.Live.Pages.Training.T2_Connection {
             // Leaving a scenario session by back navigation replaces it with a new resuscitation
             // training session.
             if (_sessionManager.IsScenarioSession) {
-                _sessionManager.CreateNewSession(TrainingType.ResuscitationTraining);
+                _sessionManager.CreateNewSession(TrainingType.ScenarioWithManikin);
             }
         }
 
@@ -216,7 +216,7 @@ namespace NeoNatalie.Live.Pages.Training.T2_Connection {
             StopConnecting();
 
             _sessionManager.ClearSelectedManikin();
-            _sessionManager.CreateNewSession(TrainingType.DebriefingTraining);
+            _sessionManager.CreateNewSession(TrainingType.ScenarioWithoutManikin);
 
             return NavigationService.TryNavigateAsync(nameof(SelectPreBriefPage));
         }

@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using NeoNatalie.Live.Services;
 using NeoNatalie.Live.Session;
-using NeoNatalie.Live.Helper;
 using NewbornTraining.Common.Models.Records;
 using AsyncAwaitBestPractices;
 

@@ -30,7 +30,7 @@ namespace NeoNatalie.Live.Pages.Training.T4_SelectPatientCase
             // Scenario sessions leave out CodeStop; every other case gets a control view model,
             // built once here, so the list is fixed for the page's lifetime.
             PatientCaseControlViewModels = PatientCaseChallengeResolver.AllPatientCases
-                .Where(p => p != PatientCase.CodeStop || !IsScenarioSession)
+                .Where(p => p != PatientCase.Random || !IsScenarioSession)
                 .Select(patientCase => new PatientCaseControlViewModel(IsScenarioSession, patientCase))
                 .ToList();
 

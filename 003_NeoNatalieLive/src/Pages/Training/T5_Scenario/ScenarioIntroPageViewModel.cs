@@ -21,7 +21,7 @@ namespace NeoNatalie.Live.Pages.Training.T5_Scenario
         {
             // Only the team baby simulation shows the case title as the baby's condition at birth;
             // other training types keep the case's own title.
-            if (sessionManager.SelectedTrainingType == TrainingType.T5_TeamBabySim)
+            if (sessionManager.SelectedTrainingType == TrainingType.ScenarioWithManikin)
             {
                 this.SelectedPatientCase.OverrideTitle(AppResources.BabysConditionAtBirth);
             }

@@ -55,9 +55,9 @@ namespace NeoNatalie.Live.Pages.Training.T5_Scenario
 
          // Manual override is only offered when the manikin runs autonomously; once enabled it
          // cannot be offered again on this instance.
-         CanOverride = sessionManager.SelectedTrainingType == TrainingType.WithManikinAutonomous;
+         CanOverride = sessionManager.SelectedTrainingType == TrainingType.ScenarioWithManikin;
 
-         WithoutManikin = sessionManager.SelectedTrainingType == TrainingType.WithoutManikin;
+         WithoutManikin = sessionManager.SelectedTrainingType == TrainingType.ScenarioWithoutManikin;
 
          OpenLungsCommand = new AsyncCommand(OpenLungsAsync);
          CloseLungsCommand = new AsyncCommand(CloseLungsAsync);
@@ -169,7 +169,7 @@ namespace NeoNatalie.Live.Pages.Training.T5_Scenario
          RaisePropertyChanged(nameof(LungsAreOpen));
          RaisePropertyChanged(nameof(LungsAreClosed));
 
-         NoHeadTilt = latestAirwayStatus.HeadTilt == HeadTilt.NotTilted;
+         NoHeadTilt = latestAirwayStatus.HeadTilt == HeadTilt.NoHeadTilt;
 
          RaisePropertyChanged(nameof(NoHeadTilt));
          RaisePropertyChanged(nameof(HeadTilted));
@@ -212,7 +212,7 @@ namespace NeoNatalie.Live.Pages.Training.T5_Scenario
          // Navigation is marshalled to the main thread because the end event may be raised from
          // another thread.
          Device.BeginInvokeOnMainThread(()
-            => NavigationService.TryNavigateAsync(nameof(Pages.Training.T5_Scenario.DebriefPage)).SafeFireAndForget());
+            => NavigationService.TryNavigateAsync(nameof(Pages.Training.T6_Debrief.DebriefPage)).SafeFireAndForget());
       }
    }
 }

@@ -28,21 +28,21 @@ namespace NeoNatalie.Live.Pages.Training.T5_Scenario
 
             var topActionsList = new[]
             {
-                ActionType.ObstructedMouth,
-                ActionType.NoBreathing,
-                ActionType.BlockageDetected,
-                ActionType.BabyBorn,
-                ActionType.MaskVentilationCorrectGrip,
-                ActionType.UmbilicalVesselSevered,
-                ActionType.AfterApgar
+                ActionType.CheckAirway,
+                ActionType.CheckBreathing,
+                ActionType.Suction,
+                ActionType.DryStimulate,
+                ActionType.CallForHelp,
+                ActionType.ClampCord,
+                ActionType.CheckHeartRate
             };
             var bottomActionsList = new[] {
-                ActionType.MaskVentilationNotOpening,
-                ActionType.MaskVentilationSealMask,
-                ActionType.MaskVentilationTwoHands,
-                ActionType.AirleakFromMouth,
-                ActionType.CriSkinColor,
-                ActionType.PlaceBabyOnTable
+                ActionType.IncreasePressure,
+                ActionType.ImproveVentilation,
+                ActionType.AlternativeAirway,
+                ActionType.OpenTheMouth,
+                ActionType.Breathing,
+                ActionType.RepositionHead
             };
             
             // Seven top actions give each button a quarter of the screen height split seven ways.

@@ -1,4 +1,3 @@
-using Zalrevel.BLE.ManikinEvents;
 using NeoNatalie.Live.FeedBack;
 using NeoNatalie.Live.Localization;
 using NeoNatalie.Live.Services;

@@ -1,13 +1,10 @@
 using System;
-using NeoNatalie.Live.Shared;
 using NeoNatalie.Live.Session;
-using NeoNatalie.Live.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace NeoNatalie.Live.Pages.Training.T6_Debrief
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DebriefPage
     {
         public DebriefPage(SessionManager sessionManager)

@@ -6,6 +6,7 @@ using Prism.Navigation;
 using System;
 using System.Threading.Tasks;
 using NeoNatalie.Live.Services;
+using NeoNatalie.Live.Pages.Training.T6_Debrief.Graph;
 using System.Linq;
 
 namespace NeoNatalie.Live.Pages.Training.T6_Debrief

@@ -14,7 +14,7 @@ namespace NeoNatalie.Live.Pages.ActionMenu.CustomScenarios.Edit
         public EditScenarioPage()
         {
             SetupSafeInsets();
-            SetupNavigationBarAndBackground(PageType.Other, showTrainingLoggerButton: false);
+            SetupNavigationBarAndBackground(PageType.Other, isScenario: false);
 
             InitializeComponent();
         }

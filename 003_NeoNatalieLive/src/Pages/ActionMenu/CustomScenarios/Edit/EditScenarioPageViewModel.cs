@@ -101,7 +101,7 @@ namespace NeoNatalie.Live.Pages.ActionMenu.CustomScenarios.Edit
                     _selectedScenarioViewModel.ScenarioDescription.Text = Text;
                     // Saved locally before the sync, so the sync picks up the new content.
                     await _scenarioDescriptionService.Save(_selectedScenarioViewModel.ScenarioDescription);
-                    await _storageSync.TrSynchronizeScenariosAsync();
+                    await _storageSync.TrySynchronizeScenariosAsync();
                 }
                 await _navigationService.TryNavigateBackAsync();
             }

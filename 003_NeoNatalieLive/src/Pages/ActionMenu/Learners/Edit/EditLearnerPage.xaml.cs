@@ -8,7 +8,7 @@ namespace NeoNatalie.Live.Pages.ActionMenu.Learners.Edit
         public EditLearnerPage() : base()
         {
             SetupSafeInsets();
-            SetupNavigationBarAndBackground(PageType.Other, missingNavigationBar: false);
+            SetupNavigationBarAndBackground(PageType.Other, isScenario: false);
 
             // XAML loads last, so its property values override any the setup calls assign.
             InitializeComponent();

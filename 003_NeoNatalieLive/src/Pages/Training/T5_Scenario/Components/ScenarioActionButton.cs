@@ -1,6 +1,7 @@
 using System;
 using NeoNatalie.Live.Controls;
 using NeoNatalie.Live.FeedBack;
+using NeoNatalie.Live.Images.Activities;
 using NeoNatalie.Live.Styles;
 using NewbornTraining.Common.Models.Enums;
 using Xamarin.Forms;
@@ -22,7 +23,7 @@ namespace NeoNatalie.Live.Pages.Training.T5_Scenario.Components
 			double fontSize)
 		{
 			var stackLayout = new StackLayout { Orientation = StackOrientation.Horizontal, Spacing = 0 };
-			var icon = ActivityDefinitions.GetIcon(activityType, symbolSize);
+			var icon = new Image { Source = ActivitiesImages.GetImageSourceFromActionType(activityType), WidthRequest = symbolSize, HeightRequest = symbolSize };
 			icon.Margin = new Thickness(App.IsPhone ? 4 : symbolSize / 3.0, 0, 0, 0);
 			icon.HorizontalOptions = LayoutOptions.Start;
 			stackLayout.Children.Add(icon);
@@ -77,7 +78,7 @@ namespace NeoNatalie.Live.Pages.Training.T5_Scenario.Components
 				await _pushedFrame.FadeTo(0.8, 50);
 				// The grey is set between the two fades, so it shows once the overlay fades out
 				// and stays until Reset.
-				if (activityType == ActionType.SaveTheBaby)
+				if (activityType == ActionType.Breathing)
 					_buttonFrame.BackgroundColor = Color.LightGray;
 				await _pushedFrame.FadeTo(0, 350);
 				_pushedFrame.IsVisible = false;
