@@ -1,0 +1,67 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using NeoNatalie.Host;
+using Xamarin.Forms;
+using Xunit;
+
+namespace NeoNatalie.Tests.App
+{
+    [CollectionDefinition("App", DisableParallelization = true)]
+    public class AppCollection { }
+
+    /// <summary>
+    /// Starts the real App on the host's phone stand-in with a fresh data folder, and finds and
+    /// taps what the current page shows, as a user of the host would.
+    /// </summary>
+    public class PhoneDriver
+    {
+        public readonly Phone Phone = new Phone();
+
+        public static async Task<PhoneDriver> Start()
+        {
+            Phone.UseDataFolder(Path.Combine(Path.GetTempPath(), "neonatalie-tests", Guid.NewGuid().ToString("N")));
+            var driver = new PhoneDriver();
+            await driver.Phone.Start();
+            await driver.WaitForPage("LandingPage");
+            return driver;
+        }
+
+        public Page Page => Phone.CurrentPage;
+
+        public async Task WaitFor(Func<bool> condition, string what, int seconds = 10)
+        {
+            for (var i = 0; i < seconds * 20; i++)
+            {
+                if (await Phone.Ui.Run(() => Task.FromResult(condition()))) return;
+                await Task.Delay(50);
+            }
+            throw new TimeoutException($"Waited for {what}; page {Page?.GetType().Name}: {string.Join(" / ", await Screen())}");
+        }
+
+        public Task WaitForPage(string name) => WaitFor(() => Phone.App.MainPage is NavigationPage && Page.GetType().Name == name, name);
+
+        public Task<string[]> Screen() => Phone.Ui.Run(() => Task.FromResult(Phone.Render(new System.Collections.Generic.List<object>()).ToArray()));
+
+        /// <summary>Taps the numbered item whose line contains the text.</summary>
+        public async Task Tap(string text, string typed = null)
+        {
+            var items = new System.Collections.Generic.List<object>();
+            var lines = await Phone.Ui.Run(() => Task.FromResult(Phone.Render(items)));
+            var line = lines.FirstOrDefault(l => l.StartsWith("[") && l.Contains(text))
+                       ?? throw new InvalidOperationException($"No '{text}' on {string.Join(" / ", lines)}");
+            var number = int.Parse(line.Substring(1, line.IndexOf(']') - 1));
+            await Phone.Ui.Run(() => Phone.Use(items[number - 1], typed));
+        }
+
+        public async Task Answer(string expectedDialogText, int choice)
+        {
+            await WaitFor(() => Phone.PendingDialog != null, $"dialog '{expectedDialogText}'");
+            Assert.Contains(expectedDialogText, Phone.Dialogs.Last());
+            await Phone.Ui.Run(() => Phone.Answer(choice));
+        }
+
+        public Task Back() => Phone.Ui.Run(() => Page.Navigation.PopAsync());
+    }
+}

@@ -1,0 +1,29 @@
+using System.Linq;
+using System.Threading.Tasks;
+using Xunit;
+
+namespace NeoNatalie.Tests.App
+{
+    [Collection("App")]
+    public class StartTests
+    {
+        [Fact]
+        public async Task The_landing_page_menu_opens_each_menu_page()
+        {
+            var phone = await PhoneDriver.Start();
+            var landing = string.Join("\n", await phone.Screen());
+            Assert.Contains("Individual skill training", landing);
+            Assert.Contains("Scenario team training", landing);
+
+            var menu = new[] { ("Learners", "LearnersListPage"), ("Prebriefs", "ListScenariosPage"), ("Settings", "SettingsPage"), ("Session queue", "SessionQueuePage") };
+            for (var i = 0; i < menu.Length; i++)
+            {
+                await phone.Tap("(icon)");
+                await phone.Answer("Learners  [2] Prebriefs  [3] Settings  [4] Session queue", i + 1);
+                await phone.WaitForPage(menu[i].Item2);
+                await phone.Back();
+                await phone.WaitForPage("LandingPage");
+            }
+        }
+    }
+}
