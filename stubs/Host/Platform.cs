@@ -49,6 +49,8 @@ namespace NeoNatalie.Host
             return done.Task;
         }
 
+        public Task Run(Func<Task> work) => Run(async () => { await work(); return true; });
+
         public Task Run(Action work) => Run(() => { work(); return Task.FromResult(true); });
     }
 

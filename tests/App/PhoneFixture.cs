@@ -42,6 +42,9 @@ namespace NeoNatalie.Tests.App
 
         public Task WaitForPage(string name) => WaitFor(() => Phone.App.MainPage is NavigationPage && Page.GetType().Name == name, name);
 
+        public Task Shows(string text)
+            => WaitFor(() => Phone.Render(new System.Collections.Generic.List<object>()).Any(l => l.Contains(text)), $"'{text}'");
+
         public Task<string[]> Screen() => Phone.Ui.Run(() => Task.FromResult(Phone.Render(new System.Collections.Generic.List<object>()).ToArray()));
 
         /// <summary>Taps the numbered item whose line contains the text.</summary>

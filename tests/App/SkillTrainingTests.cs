@@ -1,0 +1,52 @@
+using System.Linq;
+using System.Threading.Tasks;
+using Xunit;
+using Zalrevel.BLE.Simulation;
+
+namespace NeoNatalie.Tests.App
+{
+    [Collection("App")]
+    public class SkillTrainingTests
+    {
+        [Fact]
+        public async Task A_skill_round_with_the_simulated_manikin_ends_in_a_debrief_with_its_feedback()
+        {
+            SimulatedManikin.TimeScale = 0.02;
+            var phone = await PhoneDriver.Start();
+            var manikin = phone.Phone.Adapter.Manikins[0];
+
+            await phone.Tap("Individual skill training");
+            await phone.WaitForPage("SelectLearnersPage");
+            await phone.Tap("Guest");
+            await phone.Tap("<Continue>");
+            await phone.WaitForPage("SelectPatientCasePage");
+            await phone.Tap("Patient case 1");
+            await phone.Tap("<Continue>");
+            await phone.WaitForPage("SkillIntroPage");
+
+            // Head not tilted: every breath is a head-tilt fail.
+            await phone.Phone.Ui.Run(() => manikin.Ventilate(12, 30, 1200));
+            await phone.WaitForPage("SkillTrainingPage");
+            await phone.Phone.Ui.Run(() => manikin.Stop());
+            await phone.WaitForPage("DebriefPage");
+            await phone.Shows("Tilt the head to open the airway.");
+
+            await phone.Tap("<Repeat case>");
+            await phone.WaitForPage("SkillIntroPage");
+            await phone.Phone.Ui.Run(() => manikin.TiltHead(true));
+            await phone.Phone.Ui.Run(() => manikin.Ventilate(12, 30, 1200));
+            await phone.WaitForPage("SkillTrainingPage");
+            await phone.Phone.Ui.Run(() => manikin.Stop());
+            await phone.WaitForPage("DebriefPage");
+            await phone.Shows("Good, you tilted the head this time.");
+            Assert.Contains("Ventilation rate: 50", string.Join("\n", await Graph(phone)));
+        }
+
+        private static async Task<string[]> Graph(PhoneDriver phone)
+        {
+            await phone.Tap("Show results");
+            await phone.WaitForPage("DebriefGraphPage");
+            return await phone.Screen();
+        }
+    }
+}
