@@ -517,6 +517,16 @@ namespace NO.Nordicsemi.Android.Dfu.Internal.Scanner
 	}
 
 	// Metadata.xml XPath interface reference: path="/api/package[@name='no.nordicsemi.android.dfu.internal.scanner']/interface[@name='BootloaderScanner']"
+	[Register ("no/nordicsemi/android/dfu/internal/scanner/BootloaderScanner", "", "NO.Nordicsemi.Android.Dfu.Internal.Scanner.IBootloaderScannerInvoker")]
+	public partial interface IBootloaderScanner : IJavaObject {
+
+		// Metadata.xml XPath method reference: path="/api/package[@name='no.nordicsemi.android.dfu.internal.scanner']/interface[@name='BootloaderScanner']/method[@name='searchFor' and count(parameter)=1 and parameter[1][@type='java.lang.String']]"
+		[Register ("searchFor", "(Ljava/lang/String;)Ljava/lang/String;", "GetSearchFor_Ljava_lang_String_Handler:NO.Nordicsemi.Android.Dfu.Internal.Scanner.IBootloaderScannerInvoker, NO.Nordicsemi.Android.Dfu.Internal")]
+		string SearchFor (string p0);
+
+	}
+
+	// Metadata.xml XPath interface reference: path="/api/package[@name='no.nordicsemi.android.dfu.internal.scanner']/interface[@name='BootloaderScanner']"
 	[Register ("no/nordicsemi/android/dfu/internal/scanner/BootloaderScanner", DoNotGenerateAcw = true)]
 	internal class IBootloaderScannerInvoker : global::Java.Lang.Object, IBootloaderScanner {
 

@@ -1,7 +1,7 @@
 // Part of the host that plays the phone: the platform implementations the app asks for.
 using System;
-using System.IO;
 using System.Threading.Tasks;
+using Android.App;
 using NeoNatalie.Live.FirmwareUpdate;
 using NeoNatalie.Live.PlatformImplementations;
 using NeoNatalie.Live.Styles;
@@ -9,13 +9,15 @@ using Prism;
 using Prism.Ioc;
 using Zalrevel.BLE;
 using Zalrevel.BLE.DFU;
+using Zalrevel.BLE.DFU.Droid;
 using Zalrevel.BLE.Simulation;
 
 namespace NeoNatalie.Host
 {
     public class PlatformInitializer : IPlatformInitializer, IAdapterProvider, IPermissionHelper, IAppVersionProvider, ITextSizeCalculator, IPlatformFirmwareUpgrader
     {
-        public static readonly string FirmwareFile = Path.Combine(AppContext.BaseDirectory, "firmware_1_2_0_5.zip");
+        // The firmware zip ships as a raw resource (res/raw), as the phone app bundles it.
+        private const string FirmwareResource = "firmware_1_2_0_5";
         private readonly SimulatedAdapter _adapter;
 
         public PlatformInitializer(SimulatedAdapter adapter) => _adapter = adapter;
@@ -41,9 +43,10 @@ namespace NeoNatalie.Host
         public double CalculateWidth(string text, float fontSize) => text.Length * fontSize * 0.5;
         public double CalculateHeight(string text, float fontSize) => fontSize * 1.2;
 
-        public Version GetLatestFirmwareVersion() => VersionParser.GetVersionFromFileName(Path.GetFileName(FirmwareFile));
+        public Version GetLatestFirmwareVersion() => VersionParser.GetVersionFromFileName(FirmwareResource + ".zip");
 
-        public INordicDfu GetNordicUpdater(IDevice device) => throw new NotSupportedException("Firmware update is not wired yet");
+        public INordicDfu GetNordicUpdater(IDevice device) =>
+            new NordicDfu(Application.Context.Resources.GetIdentifier(FirmwareResource, "raw", Application.Context.PackageName), device);
 
         public void ResetAdapter() => _adapter.StopScanningForDevices();
     }

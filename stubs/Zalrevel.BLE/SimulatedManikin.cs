@@ -3,6 +3,7 @@
 // computes its two session result packets from the breaths it was given. The host and tests drive
 // it: breaths, head tilt, heart rate, stop, range.
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
@@ -35,7 +36,13 @@ namespace Zalrevel.BLE.Simulation
         {
             (DisplayName, Address, SignalStrength, Rssi) = (name, address, signalStrength, signalStrength);
             Firmware = firmware;
+            ByAddress[address] = this;
         }
+
+        private static readonly ConcurrentDictionary<string, SimulatedManikin> ByAddress = new ConcurrentDictionary<string, SimulatedManikin>();
+
+        /// <summary>The manikin last made with this address, as a radio finds a device by its address (the DFU service does).</summary>
+        public static SimulatedManikin AtAddress(string address) => ByAddress.TryGetValue(address, out var manikin) ? manikin : null;
 
         public event EventHandler<CharacteristicReadEventArgs> CharacteristicChanged;
 

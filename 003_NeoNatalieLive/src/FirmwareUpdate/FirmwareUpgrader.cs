@@ -53,19 +53,17 @@ namespace NeoNatalie.Live.FirmwareUpdate
 
         public async Task InitiateFirmwareUpgrade(Manikin.Manikin manikin)
         {
-            UpdateInProgress = true;
             // Handlers from any earlier updater are removed first, so a repeated start does not
-            // deliver events twice. This call also resets UpdateInProgress to false, so the flag
-            // only reads true again once an update actually ends via reset... Note: after this
-            // call the flag stays false for the rest of the run.
+            // deliver events twice.
             FinishAndCleanupOldEventHandlers();
             if (manikin.Device == null || manikin.Device.State != DeviceState.Connected)
             {
-                // If connecting fails, this throws. UpdateInProgress then stays in whatever state
-                // the cleanup above left it.
+                // If connecting fails, this throws and UpdateInProgress stays false.
                 if (!await manikin.ConnectAndSubscribeToDataAsync() || manikin.Device == null)
                     throw new Exception("Failed to connect to disconnected manikin");
             }
+            // Set after the cleanup above, so it reads true until the update ends.
+            UpdateInProgress = true;
             _fwUpdater = _platformFirmwareUpgrader.GetNordicUpdater(manikin.Device);
             _fwUpdater.DfuError += FwUpdater_DfuError;
             _fwUpdater.DfuProgress += _fwUpdater_DfuProgress;
