@@ -108,7 +108,7 @@ namespace NeoNatalie.Host
                     if (!string.IsNullOrWhiteSpace(text) && text.All(c => c < '\uE000')) lines.Add(text);
                     return;
                 case Button button:
-                    lines.Add($"{Number(button)} <{button.Text}>");
+                    lines.Add($"{Number(button)} <{button.Text}>{(button.IsEnabled ? "" : " (disabled)")}");
                     return;
                 case Entry entry:
                     lines.Add($"{Number(entry)} entry \"{entry.Text}\" ({entry.Placeholder})");

@@ -45,9 +45,7 @@ namespace NeoNatalie.Tests.App
 
         private static async Task OpenUpdatePageForManikinB(PhoneDriver phone)
         {
-            await phone.Tap("(icon)");
-            await phone.Answer("Settings", 3);
-            await phone.WaitForPage("SettingsPage");
+            await phone.OpenMenu(3, "SettingsPage");
             for (var i = 0; i < 8; i++) await phone.Tap("Show heart rate?");
             await phone.Tap("<View babies>");
             await phone.WaitForPage("DebugPage");

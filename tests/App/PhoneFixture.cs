@@ -65,6 +65,24 @@ namespace NeoNatalie.Tests.App
             await Phone.Ui.Run(() => Phone.Answer(choice));
         }
 
+        /// <summary>Opens entry N (1 Learners, 2 Prebriefs, 3 Settings, 4 Session queue) of the landing page's menu.</summary>
+        public async Task OpenMenu(int entry, string page)
+        {
+            await Tap("(icon)");
+            await Answer("Learners  [2] Prebriefs  [3] Settings  [4] Session queue", entry);
+            await WaitForPage(page);
+        }
+
+        /// <summary>The numbered rows and buttons of the current page, without their numbers.</summary>
+        public async Task<string[]> Items() => (await Screen()).Where(l => l.StartsWith("[")).Select(l => l.Substring(l.IndexOf(']') + 2)).ToArray();
+
+        /// <summary>Waits until the numbered items are these (lists load after the page shows).</summary>
+        public async Task ShowsItems(params string[] expected)
+        {
+            for (var i = 0; i < 100 && !(await Items()).SequenceEqual(expected); i++) await Task.Delay(50);
+            Assert.Equal(expected, await Items());
+        }
+
         public Task Back() => Phone.Ui.Run(() => Page.Navigation.PopAsync());
     }
 }

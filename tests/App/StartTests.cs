@@ -18,9 +18,7 @@ namespace NeoNatalie.Tests.App
             var menu = new[] { ("Learners", "LearnersListPage"), ("Prebriefs", "ListScenariosPage"), ("Settings", "SettingsPage"), ("Session queue", "SessionQueuePage") };
             for (var i = 0; i < menu.Length; i++)
             {
-                await phone.Tap("(icon)");
-                await phone.Answer("Learners  [2] Prebriefs  [3] Settings  [4] Session queue", i + 1);
-                await phone.WaitForPage(menu[i].Item2);
+                await phone.OpenMenu(i + 1, menu[i].Item2);
                 await phone.Back();
                 await phone.WaitForPage("LandingPage");
             }
