@@ -36,7 +36,7 @@ namespace NeoNatalie.Tests.App
             var phone = await PhoneDriver.Start();
             await OpenUpdatePageForManikinB(phone);
             await phone.Tap("<Start update>");
-            await phone.Shows("progress");
+            await phone.Shows("ProcessStarted");
             await phone.Phone.Ui.Run(() => phone.Phone.Adapter.Manikins[1].GoOutOfRange());
 
             await phone.Answer("The update failed: Device out of range", 1);
@@ -45,8 +45,7 @@ namespace NeoNatalie.Tests.App
 
         private static async Task OpenUpdatePageForManikinB(PhoneDriver phone)
         {
-            await phone.OpenMenu(3, "SettingsPage");
-            for (var i = 0; i < 8; i++) await phone.Tap("Show heart rate?");
+            await phone.OpenHiddenSettings();
             await phone.Tap("<View babies>");
             await phone.WaitForPage("DebugPage");
             await phone.Shows("NeoNatalie B");

@@ -19,12 +19,15 @@ namespace NeoNatalie.Tests.App
     {
         public readonly Phone Phone = new Phone();
 
-        public static async Task<PhoneDriver> Start()
+        /// <summary>Starts the app on a fresh data folder, or again on the folder of an earlier start.</summary>
+        public static async Task<PhoneDriver> Start(string dataFolder = null)
         {
-            Phone.UseDataFolder(Path.Combine(Path.GetTempPath(), "neonatalie-tests", Guid.NewGuid().ToString("N")));
+            Phone.UseDataFolder(dataFolder ?? Path.Combine(Path.GetTempPath(), "neonatalie-tests", Guid.NewGuid().ToString("N")));
             var driver = new PhoneDriver();
             await driver.Phone.Start();
             await driver.WaitForPage("LandingPage");
+            // A new process starts signed out; in this one the signed-in user of an earlier test is still held.
+            if (Live.App.UserIsLoggedIn) await driver.Phone.Ui.Run(Live.App.LogOut);
             return driver;
         }
 
@@ -47,11 +50,17 @@ namespace NeoNatalie.Tests.App
 
         public Task<string[]> Screen() => Phone.Ui.Run(() => Task.FromResult(Phone.Render(new System.Collections.Generic.List<object>()).ToArray()));
 
-        /// <summary>Taps the numbered item whose line contains the text.</summary>
+        /// <summary>Taps the numbered item whose line contains the text, once it shows (lists load after their page).</summary>
         public async Task Tap(string text, string typed = null)
         {
             var items = new System.Collections.Generic.List<object>();
             var lines = await Phone.Ui.Run(() => Task.FromResult(Phone.Render(items)));
+            for (var i = 0; i < 100 && !lines.Any(l => l.StartsWith("[") && l.Contains(text)); i++)
+            {
+                await Task.Delay(50);
+                items.Clear();
+                lines = await Phone.Ui.Run(() => Task.FromResult(Phone.Render(items)));
+            }
             var line = lines.FirstOrDefault(l => l.StartsWith("[") && l.Contains(text))
                        ?? throw new InvalidOperationException($"No '{text}' on {string.Join(" / ", lines)}");
             var number = int.Parse(line.Substring(1, line.IndexOf(']') - 1));
@@ -71,6 +80,14 @@ namespace NeoNatalie.Tests.App
             await Tap("(icon)");
             await Answer("Learners  [2] Prebriefs  [3] Settings  [4] Session queue", entry);
             await WaitForPage(page);
+        }
+
+        /// <summary>Opens Settings and taps the hidden feature eight times, which shows the tester's settings.</summary>
+        public async Task OpenHiddenSettings()
+        {
+            await OpenMenu(3, "SettingsPage");
+            for (var i = 0; i < 8; i++) await Tap("Show heart rate?");
+            await Shows("<View babies>");
         }
 
         /// <summary>The numbered rows and buttons of the current page, without their numbers.</summary>
