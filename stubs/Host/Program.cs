@@ -49,7 +49,29 @@ namespace NeoNatalie.Host
                 new SimulatedManikin("NeoNatalie A", "AA:00:00:00:00:01", new Version(1, 2, 0, 5), -55),
                 new SimulatedManikin("NeoNatalie B", "AA:00:00:00:00:02", new Version(1, 1, 0, 3), -80));
             App = new App(new PlatformInitializer(Adapter));
+            App.PropertyChanged += (_, e) =>
+            {
+                if (e.PropertyName != nameof(Application.MainPage)) return;
+                if (App.MainPage is NavigationPage navigation)
+                {
+                    navigation.Pushed += (__, ___) => ShowCurrentPage();
+                    navigation.Popped += (__, ___) => ShowCurrentPage();
+                    navigation.PoppedToRoot += (__, ___) => ShowCurrentPage();
+                }
+                ShowCurrentPage();
+            };
         });
+
+        /// <summary>The page now on screen gets Appearing, the one it covers Disappearing, as a platform does.</summary>
+        private void ShowCurrentPage()
+        {
+            if (CurrentPage == _shownPage) return;
+            ((IPageController)_shownPage)?.SendDisappearing();
+            _shownPage = CurrentPage;
+            ((IPageController)_shownPage)?.SendAppearing();
+        }
+
+        private Page _shownPage;
 
         private void Show(object dialog, string text)
         {
@@ -137,6 +159,9 @@ namespace NeoNatalie.Host
                         lines.Add($"graph series ({series.YAxisKey}): {series.Points.Count} points, max {(series.Points.Any() ? series.Points.Max(p => p.Y) : 0)}");
                     foreach (var band in plot.Model.Annotations.OfType<OxyPlot.Annotations.RectangleAnnotation>())
                         lines.Add($"graph band {band.Text}: {band.MinimumX:0.#}s-{band.MaximumX:0.#}s");
+                    return;
+                case AbsoluteLayout layout when layout.Children.OfType<Image>().Any():
+                    lines.Add("graph action icons at x " + string.Join(", ", layout.Children.OfType<Image>().Select(i => $"{AbsoluteLayout.GetLayoutBounds(i).X:0}")));
                     return;
             }
             foreach (var child in ((IElementController)element)?.LogicalChildren ?? Enumerable.Empty<Element>())

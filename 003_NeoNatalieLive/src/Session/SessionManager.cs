@@ -207,8 +207,8 @@ namespace NeoNatalie.Live.Session
         private void CalculateImprovement()
         {
             // Improvement is only judged against a previous round with the same actual case that
-            // did not time out.
-            if (Summary.Challenge.ActualPatientCase != PreviousActualPatientCase || Summary.VentilationTrainingSummary.SessionTimedOut.GetValueOrDefault())
+            // did not time out. A session without a manikin has no challenge, so nothing to compare.
+            if (Summary.Challenge?.ActualPatientCase != PreviousActualPatientCase || Summary.VentilationTrainingSummary.SessionTimedOut.GetValueOrDefault())
             {
                 Summary.Improvement = Feedback.NotApplicable;
             }
@@ -222,7 +222,7 @@ namespace NeoNatalie.Live.Session
 
             //Update internal values
             PreviousFeedback = Summary.Feedback;
-            PreviousActualPatientCase = Summary.Challenge.ActualPatientCase;
+            PreviousActualPatientCase = Summary.Challenge?.ActualPatientCase ?? PatientCase.NotSelected;
         }
 
         public void SetupSummaryForDebriefViewing(SessionSummary summary)

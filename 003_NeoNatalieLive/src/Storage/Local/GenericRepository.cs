@@ -54,7 +54,7 @@ namespace NeoNatalie.Live.Storage.Local
 			if (existingDbo != null)
 				return await Update(existingDbo, dataset);
 
-			Insert(dataset);
+			await Insert(dataset);
 			return true;
 		}
 
@@ -62,12 +62,12 @@ namespace NeoNatalie.Live.Storage.Local
 
 	    protected Task<TD> GetById(Guid id) => _connection.FindAsync<TD>(id);
 
-	    private void Insert(T content)
+	    private async Task Insert(T content)
 	    {
 		    var dbo = ToDbo(content);
 		    dbo.CloudStatus = CloudStatus.NotPosted;
 		    dbo.Inserted = Now();
-		    _connection.InsertAsync(dbo);
+		    await _connection.InsertAsync(dbo);
 	    }
 
 	    private async Task<bool> Update(TD existingDbo, T content)
