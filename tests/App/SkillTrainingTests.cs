@@ -40,6 +40,36 @@ namespace NeoNatalie.Tests.App
             await phone.WaitForPage("DebriefPage");
             await phone.Shows("Good, you tilted the head this time.");
             Assert.Contains("Ventilation rate: 50", string.Join("\n", await Graph(phone)));
+
+            // The session queue lists the newest round first and opens its debrief read-only.
+            await phone.Tap("<End training>");
+            await phone.WaitForPage("LandingPage");
+            await phone.OpenMenu(4, "SessionQueuePage");
+            await phone.Tap("Patient case 1");
+            await phone.WaitForPage("DebriefPage");
+            await phone.Shows("Ventilation feedback");
+            var newest = await phone.Screen();
+            Assert.DoesNotContain("Tilt the head to open the airway.", newest);
+            Assert.DoesNotContain(newest, l => l.Contains("<Repeat case>") || l.Contains("<End training>"));
+        }
+
+        [Fact]
+        public async Task A_manikin_that_leaves_during_training_returns_to_the_landing_page_with_the_disconnected_alert()
+        {
+            SimulatedManikin.TimeScale = 0.02;
+            var phone = await PhoneDriver.Start();
+            await phone.Tap("Individual skill training");
+            await phone.Tap("Guest");
+            await phone.Tap("<Continue>");
+            await phone.Tap("Patient case 1");
+            await phone.Tap("<Continue>");
+            await phone.WaitForPage("SkillIntroPage");
+            await phone.Phone.Ui.Run(() => phone.Phone.Adapter.Manikins[0].Ventilate(3, 30, 1000));
+            await phone.WaitForPage("SkillTrainingPage");
+
+            await phone.Phone.Ui.Run(() => phone.Phone.Adapter.Manikins[0].GoOutOfRange());
+            await phone.Answer("The connection to the manikin was lost.", 1);
+            await phone.WaitForPage("LandingPage");
         }
 
         private static async Task<string[]> Graph(PhoneDriver phone)
