@@ -152,18 +152,19 @@ namespace Zalrevel.Dfu.Droid
                 manikin.BeginFirmwareUpdate();
                 Report(l => l.OnDfuProcessStarted(address));
                 var clock = Stopwatch.StartNew();
+                var intervalMs = PacketIntervalMs * SimulatedManikin.TimeScale;
                 var lastPercent = -1;
                 for (var sent = 0; sent < image.Length;)
                 {
                     controller.WaitWhilePaused();
-                    var packet = image.Skip(sent).Take(PacketSize).ToArray();
-                    Thread.Sleep((int)(PacketIntervalMs * SimulatedManikin.TimeScale));
+                    var packet = image[sent..Math.Min(sent + PacketSize, image.Length)];
+                    Thread.Sleep((int)intervalMs);
                     manikin.WriteFirmwarePacket(packet);
                     sent += packet.Length;
                     var percent = sent * 100 / image.Length;
                     if (percent == lastPercent) continue;
                     lastPercent = percent;
-                    var speed = (float)(packet.Length / Math.Max(1, PacketIntervalMs * SimulatedManikin.TimeScale));
+                    var speed = (float)(packet.Length / Math.Max(1, intervalMs));
                     var avgSpeed = (float)(sent / Math.Max(1, clock.Elapsed.TotalMilliseconds));
                     Report(l => l.OnProgressChanged(address, percent, speed, avgSpeed, 1, 1));
                 }

@@ -56,7 +56,7 @@ namespace NeoNatalie.Tests.App
             await phone.ShowsItems("Scenario 1", "Twins", "<Add prebrief>");
         }
 
-        private static async Task SaveNewLearner(PhoneDriver phone, string name, string expectedAlert = null)
+        internal static async Task SaveNewLearner(PhoneDriver phone, string name, string expectedAlert = null)
         {
             await phone.Tap("<Add learner>");
             await phone.WaitForPage("EditLearnerPage");

@@ -54,12 +54,13 @@ namespace NeoNatalie.Tests.App
         public async Task Tap(string text, string typed = null)
         {
             var items = new System.Collections.Generic.List<object>();
-            var lines = await Phone.Ui.Run(() => Task.FromResult(Phone.Render(items)));
-            for (var i = 0; i < 100 && !lines.Any(l => l.StartsWith("[") && l.Contains(text)); i++)
+            System.Collections.Generic.List<string> lines;
+            for (var i = 0; ; i++)
             {
-                await Task.Delay(50);
                 items.Clear();
                 lines = await Phone.Ui.Run(() => Task.FromResult(Phone.Render(items)));
+                if (i == 100 || lines.Any(l => l.StartsWith("[") && l.Contains(text))) break;
+                await Task.Delay(50);
             }
             var line = lines.FirstOrDefault(l => l.StartsWith("[") && l.Contains(text))
                        ?? throw new InvalidOperationException($"No '{text}' on {string.Join(" / ", lines)}");

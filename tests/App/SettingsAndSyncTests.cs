@@ -46,11 +46,7 @@ namespace NeoNatalie.Tests.App
             using var server = new TrainingApiServer(FreePort());
             var first = await PhoneDriver.Start();
             await first.OpenMenu(1, "LearnersListPage");
-            await first.Tap("<Add learner>");
-            await first.WaitForPage("EditLearnerPage");
-            await first.Tap("entry", "Anna");
-            await first.Tap("<Save>");
-            await first.WaitForPage("LearnersListPage");
+            await LearnersAndPrebriefsTests.SaveNewLearner(first, "Anna");
             await first.Back();
             var userId = await LogInAndSync(first, server.Endpoint);
             // The sync runs on after the tap; it is done when the scenarios, synced after the learners, are on the server.

@@ -11,18 +11,8 @@ namespace NeoNatalie.Tests.App
         [Fact]
         public async Task A_skill_round_with_the_simulated_manikin_ends_in_a_debrief_with_its_feedback()
         {
-            SimulatedManikin.TimeScale = 0.02;
-            var phone = await PhoneDriver.Start();
+            var phone = await StartSkillRound();
             var manikin = phone.Phone.Adapter.Manikins[0];
-
-            await phone.Tap("Individual skill training");
-            await phone.WaitForPage("SelectLearnersPage");
-            await phone.Tap("Guest");
-            await phone.Tap("<Continue>");
-            await phone.WaitForPage("SelectPatientCasePage");
-            await phone.Tap("Patient case 1");
-            await phone.Tap("<Continue>");
-            await phone.WaitForPage("SkillIntroPage");
 
             // Head not tilted: every breath is a head-tilt fail.
             await phone.Phone.Ui.Run(() => manikin.Ventilate(12, 30, 1200));
@@ -56,20 +46,29 @@ namespace NeoNatalie.Tests.App
         [Fact]
         public async Task A_manikin_that_leaves_during_training_returns_to_the_landing_page_with_the_disconnected_alert()
         {
-            SimulatedManikin.TimeScale = 0.02;
-            var phone = await PhoneDriver.Start();
-            await phone.Tap("Individual skill training");
-            await phone.Tap("Guest");
-            await phone.Tap("<Continue>");
-            await phone.Tap("Patient case 1");
-            await phone.Tap("<Continue>");
-            await phone.WaitForPage("SkillIntroPage");
+            var phone = await StartSkillRound();
             await phone.Phone.Ui.Run(() => phone.Phone.Adapter.Manikins[0].Ventilate(3, 30, 1000));
             await phone.WaitForPage("SkillTrainingPage");
 
             await phone.Phone.Ui.Run(() => phone.Phone.Adapter.Manikins[0].GoOutOfRange());
             await phone.Answer("The connection to the manikin was lost.", 1);
             await phone.WaitForPage("LandingPage");
+        }
+
+        /// <summary>Guest, patient case 1, up to the intro page that waits for the first breath.</summary>
+        private static async Task<PhoneDriver> StartSkillRound()
+        {
+            SimulatedManikin.TimeScale = 0.02;
+            var phone = await PhoneDriver.Start();
+            await phone.Tap("Individual skill training");
+            await phone.WaitForPage("SelectLearnersPage");
+            await phone.Tap("Guest");
+            await phone.Tap("<Continue>");
+            await phone.WaitForPage("SelectPatientCasePage");
+            await phone.Tap("Patient case 1");
+            await phone.Tap("<Continue>");
+            await phone.WaitForPage("SkillIntroPage");
+            return phone;
         }
 
         private static async Task<string[]> Graph(PhoneDriver phone)
