@@ -74,9 +74,8 @@ namespace Zalrevel.BLE.DFU.Droid
             // The progress report pairs the new state with the last progress, which is null until
             // the first progress callback.
             _stateProgress?.Report(Tuple.Create(_dfuState, _dfuProgress));
-            // Only DfuCompleted resolves the task here; DfuAborted does not end it, so that case
-            // settles by timeout.
-            if (_dfuState == BLE.DFU.DfuState.DfuCompleted)
+            // DfuCompleted and DfuAborted resolve the task here with that state.
+            if (_dfuState == BLE.DFU.DfuState.DfuCompleted || _dfuState == BLE.DFU.DfuState.DfuAborted)
                 if (!_dfuOperationTcs.TrySetResult(_dfuState))
                     global::Zalrevel.BLE.Log.Debug("Unable to set result", "DfuStateChanged");
         }
@@ -201,19 +200,18 @@ namespace Zalrevel.BLE.DFU.Droid
             {
                 global::Zalrevel.BLE.Log.Debug("_dfuOperationTcs.Task.Status: {0}", _dfuOperationTcs.Task.Status, "StartAsync");
                 // Any status other than RanToCompletion, including a failed task, leads to
-                // SetException, which throws inside the continuation when the task is already
-                // settled.
+                // TrySetException, which leaves an already settled task as it is.
                 if (_dfuOperationTcs.Task.Status != TaskStatus.RanToCompletion)
                 {
-                    _dfuOperationTcs.SetException(new System.Exception("Update Timed Out"));
+                    _dfuOperationTcs.TrySetException(new System.Exception("Update Timed Out"));
                 }
                 else
                 {
                     global::Zalrevel.BLE.Log.Debug("_dfuProgress?.ProgressPercent: {0}", _dfuProgress?.ProgressPercent, "StartAsync");
-                    // The task has already completed here, so SetResult would throw as well.
+                    // The task has already completed here, so TrySetResult leaves it as it is.
                     if (_dfuProgress?.ProgressPercent >= 100)
                     {
-                        _dfuOperationTcs.SetResult(BLE.DFU.DfuState.DfuCompleted);
+                        _dfuOperationTcs.TrySetResult(BLE.DFU.DfuState.DfuCompleted);
                     }
                 }
             });
