@@ -56,8 +56,12 @@ namespace NeoNatalie.Tests.App
             var phone = await PhoneDriver.Start();
             await StartTeam(phone);
             await phone.WaitForPage("ConnectionPage");
+            // Tapped after a manikin was sighted: the connect that would follow the sighting is cancelled.
+            await Task.Delay(500);
             await phone.Tap("<Continue without manikin>");
             await phone.WaitForPage("SelectPreBriefPage");
+            await Task.Delay(3000);
+            Assert.All(phone.Phone.Adapter.Manikins, m => Assert.Equal(Zalrevel.BLE.DeviceState.Disconnected, m.State));
             await phone.Tap("<Continue>");
             await phone.WaitForPage("ScenarioIntroPage");
             await phone.Tap("Start the scenario");

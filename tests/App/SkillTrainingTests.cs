@@ -55,6 +55,24 @@ namespace NeoNatalie.Tests.App
             await phone.WaitForPage("LandingPage");
         }
 
+        [Fact]
+        public async Task A_failed_connect_is_told_and_the_next_sighting_connects()
+        {
+            var phone = await PhoneDriver.Start();
+            await phone.Tap("Individual skill training");
+            await phone.WaitForPage("SelectLearnersPage");
+            await phone.Tap("Guest");
+            await phone.Tap("<Continue>");
+            await phone.WaitForPage("ConnectionPage");
+            await phone.Shows("Connect to manikin");
+            // Both manikins were sighted and leave before the connect that follows the first sighting.
+            await Task.Delay(500);
+            await phone.Phone.Ui.Run(() => { foreach (var m in phone.Phone.Adapter.Manikins) m.GoOutOfRange(); });
+            await phone.Answer("Could not connect to the manikin.", 1);
+            await phone.Phone.Ui.Run(() => { foreach (var m in phone.Phone.Adapter.Manikins) m.ComeBackInRange(); });
+            await phone.WaitForPage("SelectPatientCasePage");
+        }
+
         /// <summary>Guest, patient case 1, up to the intro page that waits for the first breath.</summary>
         private static async Task<PhoneDriver> StartSkillRound()
         {
@@ -65,6 +83,7 @@ namespace NeoNatalie.Tests.App
             await phone.Tap("Guest");
             await phone.Tap("<Continue>");
             await phone.WaitForPage("SelectPatientCasePage");
+            await phone.Shows("Patient case 3 | Normal | Difficult");
             await phone.Tap("Patient case 1");
             await phone.Tap("<Continue>");
             await phone.WaitForPage("SkillIntroPage");

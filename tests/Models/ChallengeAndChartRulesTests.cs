@@ -29,6 +29,8 @@ namespace NeoNatalie.Tests.Models
 
             var stiff = new Challenge(PatientCase.LowHeartRateAndStiffLungs);
             Assert.Equal((HeartRateMode.Low, LungComplianceMode.Stiff), (stiff.HeartRateMode, stiff.LungComplianceMode));
+            var stiffOnly = new Challenge(PatientCase.StiffLungs);
+            Assert.Equal((HeartRateMode.Normal, LungComplianceMode.Stiff), (stiffOnly.HeartRateMode, stiffOnly.LungComplianceMode));
             var normal = new Challenge(PatientCase.Normal);
             Assert.Equal((HeartRateMode.Normal, LungComplianceMode.Normal), (normal.HeartRateMode, normal.LungComplianceMode));
         }

@@ -43,18 +43,20 @@ namespace NeoNatalie.Live.Controls
                     _translatedY = e.TotalY;
                     break;
                 case GestureStatus.Running:
-                    // The event fires on every Running update while the stored offsets stay within
-                    // the limit. One pan can therefore raise it many times.
+                    _translatedX = e.TotalX;
+                    _translatedY = e.TotalY;
+                    break;
+                // Any status other than the four handled here throws.
+                default:
+                    throw new ArgumentOutOfRangeException();
+                case GestureStatus.Completed:
+                    // The event fires once, when a pan ends within the limit.
                     if (Math.Max(Math.Abs(_translatedX), Math.Abs(_translatedY)) <= _microSwipeMaxLength)
                     {
                         MicroSwipeOrTapHasHappened?.Invoke(this, e);
                     }
 
                     break;
-                // Any status other than the four handled here throws.
-                default:
-                    throw new ArgumentOutOfRangeException();
-                case GestureStatus.Completed:
                 case GestureStatus.Canceled:
                     break;
             }

@@ -24,9 +24,9 @@ namespace NeoNatalie.Live.FeedBack
         {
             switch (patientCase)
             {
-                case PatientCase.Normal:
+                case PatientCase.Normal: case PatientCase.StiffLungs:
                     return AppResources.Normal;
-                case PatientCase.LowHeartRate: case PatientCase.StiffLungs: case PatientCase.LowHeartRateAndStiffLungs:
+                case PatientCase.LowHeartRate: case PatientCase.LowHeartRateAndStiffLungs:
                     return AppResources.Low;
                 case PatientCase.Random:
                     // Case Five deliberately shows an unknown value rather than a localized word.
@@ -240,8 +240,9 @@ namespace NeoNatalie.Live.FeedBack
         public static VentilationFeedbackMessages GetFeedback(Feedback improvedFromLast, Feedback newFeedback, bool timedOut)
         {
             var improvement = GetImprovementCompliment(improvedFromLast);
-            // The next-time text takes the "next time" form only when a compliment exists.
-            var nextTime = GetFeedbackText(newFeedback, !string.IsNullOrEmpty(improvement));
+            // The next-time text takes the "next time" form only when a compliment exists and the
+            // session did not time out, as the timeout text brings its own next-time phrase.
+            var nextTime = GetFeedbackText(newFeedback, !timedOut && !string.IsNullOrEmpty(improvement));
             if (timedOut)
             {
                 // On timeout, "well done" is replaced by the intro alone. Any other hint follows

@@ -64,6 +64,7 @@ namespace NeoNatalie.Live.FirmwareUpdate
             }
             // Set after the cleanup above, so it reads true until the update ends.
             UpdateInProgress = true;
+            _fwUpdater?.Dispose();
             _fwUpdater = _platformFirmwareUpgrader.GetNordicUpdater(manikin.Device);
             _fwUpdater.DfuError += FwUpdater_DfuError;
             _fwUpdater.DfuProgress += _fwUpdater_DfuProgress;

@@ -142,9 +142,10 @@ namespace NeoNatalie.Live.Manikin
                 return;
             }
 
-            // A weak device is kept but not reported or ignored, so a later advertisement above
-            // -100 can still report it.
-            if (discoveredDevice.Rssi >= MinimumRssi)
+            // A weak device, or one whose readings were all left out of the average (which is then
+            // 0), is kept but not reported or ignored, so a later advertisement above -100 can
+            // still report it.
+            if (discoveredDevice.Rssi >= MinimumRssi && discoveredDevice.Rssi < 0)
             {
                 _ignoredDevices.TryAdd(foundDevice.ID, null);
                 DeviceDiscovered?.Invoke(this, discoveredDevice);
@@ -219,6 +220,7 @@ namespace NeoNatalie.Live.Manikin
                 _isDiscovering = false;
                 _adapter.StopScanningForDevices();
                 _adapter.DeviceDiscovered -= _adapter_DeviceDiscovered;
+                _adapter.DeviceDisconnected -= _adapter_DeviceDisconnected;
                 _isDisposed = true;
                 Log.Debug("Disposed BLE discoverer.", nameof(Dispose));
             }

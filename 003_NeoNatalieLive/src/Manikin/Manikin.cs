@@ -219,11 +219,11 @@ namespace NeoNatalie.Live.Manikin
         }
 
         /// <summary>
-        /// The parameter is not included in the written bytes; only the command byte is sent.
+        /// The parameter byte follows the command byte.
         /// </summary>
         private Task WriteCommand(BLEConstants.Communication.ManikinCommand manikinCommand, byte parameter)
         {
-            return _commandCharacteristic.WriteAsync(new[] {(byte) manikinCommand});
+            return _commandCharacteristic.WriteAsync(new[] {(byte) manikinCommand, parameter});
         }
 
         public Task OpenOrCloseAirValve(bool doOpen)

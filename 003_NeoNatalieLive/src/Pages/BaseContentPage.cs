@@ -17,8 +17,8 @@ namespace NeoNatalie.Live.Pages
         public static readonly Color Blue = NeoColors.Blue;
         public static readonly Color Orange = NeoColors.Orange;
         public static readonly Color InActiveColor = NeoColors.DarkGrey;
-        private double _width;
-        private double _height;
+        private double _width = -1;
+        private double _height = -1;
                 
         /// <summary>
         /// Initialised to an empty handler so raising it needs no null check when nobody

@@ -19,9 +19,9 @@ public class Logger : Zalrevel.BLE.ILogger
             { "text", text }
         };
 
-        // A caller's dictionary is extended in place with errorID and text. If it is read-only,
-        // the add throws and is swallowed, and the error is tracked with the caller's properties
-        // only.
+        // A caller's dictionary is extended in place with errorID and text, replacing those of an
+        // earlier call. If it is read-only, the write throws and is swallowed, and the error is
+        // tracked with the caller's properties only.
         if (properties != null)
         {
             // Sometimes the Dictionary is not mutable, so we catch our own exception
@@ -30,7 +30,7 @@ public class Logger : Zalrevel.BLE.ILogger
             {
                 foreach (var entry in defaultProperties)
                 {
-                    properties.Add(entry);
+                    properties[entry.Key] = entry.Value;
                 }
             }
             catch (Exception)

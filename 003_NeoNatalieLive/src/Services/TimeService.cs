@@ -121,8 +121,8 @@ public class TimeService
     #region SessionDuration
 
     /// <summary>
-    /// Enabled true means both timers run from construction, and their ticks call Ongoing*
-    /// durations, which throw until the matching start has been set.
+    /// Both timers wait for the matching start, as their ticks call Ongoing* durations, which
+    /// throw until that start has been set.
     /// </summary>
     private Timer MakeSecondsTimer()
     {
@@ -130,7 +130,7 @@ public class TimeService
         {
             Interval = 1000.0,
             AutoReset = true,
-            Enabled = true
+            Enabled = false
         };
     }
 

@@ -31,9 +31,9 @@ namespace NewbornTraining.Common.Models.BusinessLogic
                 case PatientCase.Random:
                     return Randomness.PickRandomOption(HeartRateMode.Normal, HeartRateMode.Low);
                 case PatientCase.Normal:
+                case PatientCase.StiffLungs:
                     return HeartRateMode.Normal;
                 case PatientCase.LowHeartRate:
-                case PatientCase.StiffLungs:
                 case PatientCase.LowHeartRateAndStiffLungs:
                     return HeartRateMode.Low;
                 // NotSelected and unknown values fall back to Normal rather than throwing.

@@ -18,13 +18,12 @@ namespace NeoNatalie.Live.Pages.ActionMenu.CustomScenarios
         {
             ScenarioDescription = scenario;
             var title = scenario.Title;
-            // new string(char[]) throws on a null title or text, and scenarios made by
-            // AddScenarioClicked set neither.
-            _originalTitle = new string(title);
+            // Scenarios made by AddScenarioClicked set neither title nor text, so both stay null.
+            _originalTitle = title;
             Title = title;
 
             var text = scenario.Text;
-            _originalText = new string(text);
+            _originalText = text;
             Text = scenario.Text;
         }
 

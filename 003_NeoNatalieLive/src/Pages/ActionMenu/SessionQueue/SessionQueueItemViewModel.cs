@@ -1,4 +1,5 @@
 using System;
+using AsyncAwaitBestPractices;
 using NeoNatalie.Live.Controls;
 using NeoNatalie.Live.FeedBack;
 using NeoNatalie.Live.Images.Icons;
@@ -25,7 +26,7 @@ namespace NeoNatalie.Live.Pages.ActionMenu.SessionQueue
                 var scenarioTitle = await scenarioDescriptionService.GetScenarioTitleById(summary.UserScenarioId);
                 ScenarioTitle = scenarioTitle;
                 RaisePropertyChanged(nameof(ScenarioTitle));
-            });
+            }).SafeFireAndForget();
             SessionId = summary.SessionId;
             At = TimeService.ToLocalDateTimeString(summary.SessionStart);
             Learners = LearnerService.GetNames(summary.Learners);

@@ -1,3 +1,4 @@
+using AsyncAwaitBestPractices;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -28,7 +29,7 @@ namespace NeoNatalie.Live.Pages.ActionMenu.SessionQueue
 		{
 			var item = e.Item as SessionQueueItemViewModel;
 
-			(BindingContext as SessionQueuePageViewModel)?.OpenSession(item);
+			(BindingContext as SessionQueuePageViewModel)?.OpenSession(item).SafeFireAndForget();
 		}
 	}
 }

@@ -1,3 +1,4 @@
+using AsyncAwaitBestPractices;
 using NeoNatalie.Live.Manikin;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -15,7 +16,7 @@ namespace NeoNatalie.Live.Pages.ActionMenu.Settings
             var vm = (DebugPageViewModel)BindingContext;
 
             // The tapped item is a row from the bound Manikins list.
-            vm.ManikinTapped((DiscoveredManikinViewModel)e.Item);
+            vm.ManikinTapped((DiscoveredManikinViewModel)e.Item).SafeFireAndForget();
         }
     }
 }

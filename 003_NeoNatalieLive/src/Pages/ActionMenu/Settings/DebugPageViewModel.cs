@@ -63,11 +63,17 @@ namespace NeoNatalie.Live.Pages.ActionMenu.Settings
             // the busy state.
             IsBusy = true;
             RaisePropertyChanged(nameof(IsBusy));
-            await _sessionManager.SetDeviceAndConnect(discoveredManikinViewModel.Device);
-            // Navigation happens only after the connect task completes.
-            await NavigationService.TryNavigateAsync("FirmwareUpdatePage", null);
-            IsBusy = false;
-            RaisePropertyChanged(nameof(IsBusy));
+            try
+            {
+                await _sessionManager.SetDeviceAndConnect(discoveredManikinViewModel.Device);
+                // Navigation happens only after the connect task completes.
+                await NavigationService.TryNavigateAsync("FirmwareUpdatePage", null);
+            }
+            finally
+            {
+                IsBusy = false;
+                RaisePropertyChanged(nameof(IsBusy));
+            }
         }
     }
 }

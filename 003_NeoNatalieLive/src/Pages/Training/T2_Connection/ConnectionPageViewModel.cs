@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using AsyncAwaitBestPractices;
 using AsyncAwaitBestPractices.MVVM;
@@ -29,6 +30,7 @@ namespace NeoNatalie.Live.Pages.Training.T2_Connection {
 
         private bool _firstBabyHasBeenSpotted;
         private bool _isConnecting;
+        private CancellationTokenSource _waitBeforeConnecting;
 
         public ImageSource ManikinImageSource { get; }
         public string      NoManikinText      => AppResources.ConnectionPageNoManikin;
@@ -127,14 +129,17 @@ namespace NeoNatalie.Live.Pages.Training.T2_Connection {
             // set, so one delayed connect runs per visit.
             if (!_firstBabyHasBeenSpotted) {
                 _firstBabyHasBeenSpotted = true;
-                WaitABitAndThenConnect().SafeFireAndForget();
+                _waitBeforeConnecting = new CancellationTokenSource();
+                WaitABitAndThenConnect(_waitBeforeConnecting.Token).SafeFireAndForget();
             }
         }
         
-        private async Task WaitABitAndThenConnect() {
+        private async Task WaitABitAndThenConnect(CancellationToken stopped) {
             // Waiting gives nearby manikins time to report before choosing, so the strongest
             // signal wins rather than the first one heard.
             await Task.Delay(2500);
+            // Leaving the page or continuing without a manikin meanwhile cancels this connect.
+            if (stopped.IsCancellationRequested) return;
 
             // Only reached after at least one device was added, so the bag is non-empty. Higher
             // (less negative) RSSI means closer, e.g. -45 beats -70.
@@ -146,7 +151,7 @@ namespace NeoNatalie.Live.Pages.Training.T2_Connection {
 
         /// <summary>
         /// IsConnecting is cleared in finally so that a failed or thrown attempt lets new sightings
-        /// through again.
+        /// through again; both tell the user and scan again.
         /// </summary>
         private async Task ConnectToManikinAndMoveOn(IDevice device) {
             IsConnecting = true;
@@ -157,12 +162,13 @@ namespace NeoNatalie.Live.Pages.Training.T2_Connection {
                     await OnConnected().ConfigureAwait(false);
                     return;
                 }
-                // A failed connect (no exception) restarts scanning; the first-sighting flag stays
-                // set, so the restart alone does not trigger another automatic connect.
+                // A failed connect (no exception) restarts scanning with a fresh candidate set, so
+                // the next sighting starts another automatic connect.
                 await RetryConnecting().ConfigureAwait(false);
             }
             catch (Exception e) {
                 Log.Error("connect_failed", e, "CF01");
+                await RetryConnecting().ConfigureAwait(false);
             }
             finally {
                 IsConnecting = false;
@@ -206,6 +212,8 @@ namespace NeoNatalie.Live.Pages.Training.T2_Connection {
             if (!PageIsVisible) {
                 return;
             }
+            _seenDevices.Clear();
+            _firstBabyHasBeenSpotted = false;
             _discoverer.StopScanning();
             await _discoverer.CheckPermissionsAndStartScanning();
         }
@@ -229,6 +237,7 @@ namespace NeoNatalie.Live.Pages.Training.T2_Connection {
         private void StopConnecting() {
             _discoverer.DeviceDiscovered -= DiscovererOnDeviceDiscovered;
             _discoverer.StopScanning();
+            _waitBeforeConnecting?.Cancel();
             IsConnecting = false;
         }
     }
