@@ -58,11 +58,7 @@ namespace NeoNatalie.Tests.App
         [Fact]
         public async Task A_failed_connect_is_told_and_the_next_sighting_connects()
         {
-            var phone = await PhoneDriver.Start();
-            await phone.Tap("Individual skill training");
-            await phone.WaitForPage("SelectLearnersPage");
-            await phone.Tap("Guest");
-            await phone.Tap("<Continue>");
+            var phone = await ChooseGuestForSkillTraining();
             await phone.WaitForPage("ConnectionPage");
             await phone.Shows("Connect to manikin");
             // Both manikins were sighted and leave before the connect that follows the first sighting.
@@ -77,16 +73,23 @@ namespace NeoNatalie.Tests.App
         private static async Task<PhoneDriver> StartSkillRound()
         {
             SimulatedManikin.TimeScale = 0.02;
-            var phone = await PhoneDriver.Start();
-            await phone.Tap("Individual skill training");
-            await phone.WaitForPage("SelectLearnersPage");
-            await phone.Tap("Guest");
-            await phone.Tap("<Continue>");
+            var phone = await ChooseGuestForSkillTraining();
             await phone.WaitForPage("SelectPatientCasePage");
             await phone.Shows("Patient case 3 | Normal | Difficult");
             await phone.Tap("Patient case 1");
             await phone.Tap("<Continue>");
             await phone.WaitForPage("SkillIntroPage");
+            return phone;
+        }
+
+        /// <summary>Starts the app and chooses the guest for skill training, which opens the connection page.</summary>
+        private static async Task<PhoneDriver> ChooseGuestForSkillTraining()
+        {
+            var phone = await PhoneDriver.Start();
+            await phone.Tap("Individual skill training");
+            await phone.WaitForPage("SelectLearnersPage");
+            await phone.Tap("Guest");
+            await phone.Tap("<Continue>");
             return phone;
         }
 
