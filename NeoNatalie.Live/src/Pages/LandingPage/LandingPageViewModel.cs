@@ -1,37 +1,122 @@
+using AsyncAwaitBestPractices.MVVM;
+using NeoNatalie.Live.Localization;
+using NeoNatalie.Live.Session;
+using NewbornTraining.Common.Models.Enums;
+using Prism.Navigation;
+using Prism.Services;
+using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 
 namespace NeoNatalie.Live.Pages.LandingPage
 {
-    /// <summary>
-    /// Shell routes for the start screen's menu and tiles; the app navigates through Prism instead
-    /// (LandingPageViewModel.2.cs).
-    /// </summary>
-    public partial class LandingPageViewModel
+    public partial class LandingPageViewModel : BasePageViewModel
     {
-        private async Task PerformShowMenu()
+        /// <summary>
+        /// Action sheet labels map to page names; the chosen label is looked up here, so each label
+        /// must be unique or the initializer throws on load.
+        /// </summary>
+        private static readonly Dictionary<string, string> MenuLabelsAndPageNames = new Dictionary<string, string>
         {
-            // The "//" prefix makes this an absolute Shell route, so it replaces the current
-            // navigation stack instead of pushing onto it.
-            await Shell.Current.GoToAsync("//Menu");
+            {AppResources.MenuLearners, "LearnersListPage"},
+            {AppResources.MenuPrebriefs, $"ListScenariosPage"},
+            {AppResources.MenuSettings, $"SettingsPage"},
+            {AppResources.MenuSessionQueue, $"SessionQueuePage"}
+        };
+
+        private readonly SessionManager _sessionManager;
+        private readonly PageDialogService _pageDialogService;
+
+        public LandingPageViewModel(INavigationService navigationService, SessionManager sessionManager, PageDialogService pageDialogService) : base(navigationService, sessionManager)
+        {
+            // Resource names must match the embedded resource path in the assembly, or no image
+            // loads.
+            SkillTrainingImageSource = ImageSource.FromResource("NeoNatalie.Live.Pages.LandingPage.Images.SkillTraining.png");
+            ScenarioTrainingImageSource = ImageSource.FromResource("NeoNatalie.Live.Pages.LandingPage.Images.ScenarioTraining.png");
+
+            ShowMenu = new AsyncCommand(ShowMenuDialog);
+
+            SkillTrainingText = AppResources.LandingPageSkillTraining;
+            ScenarioTrainingText = AppResources.LandingPageScenarioTraining;
+
+            _sessionManager = sessionManager;
+            _pageDialogService = pageDialogService;
         }
 
-        #region Skill training
-
-        private async Task PerformNavigateToIndividualSkillTraining()
+        /// <summary>
+        /// Async void: an exception from the alert is not observed by the caller.
+        /// </summary>
+        public override async void OnNavigatedTo(INavigationParameters parameters)
         {
-            // A relative route, pushed on top of the landing page so back navigation returns here.
-            await Shell.Current.GoToAsync("AvailableIndividualSkillTrainingPage");
+            base.OnNavigatedTo(parameters);
+
+            // A missing "GotDisconnected" parameter reads as false, so ordinary arrivals clear the
+            // manikin selection.
+            if (WasDisconnected(parameters))
+            {
+                await _pageDialogService.DisplayAlertAsync(AppResources.ConnectionPageDisconnectedTitle,
+                    AppResources.ConnectionPageDisconnectedMessage, AppResources.Ok);
+            }
+            else
+            {
+                // Reset any prior selections so that the user can choose a manikin
+                _sessionManager.ClearSelectedManikin();
+            }
         }
 
-        #endregion
-
-        #region Scenario training
-
-        private async Task PerformNavigateToScenarioTeamTraining()
+        private bool WasDisconnected(INavigationParameters parameters)
         {
-            await Shell.Current.GoToAsync("AvailableScenarioTrainingPage");
+            return parameters.GetValue<bool>("GotDisconnected");
         }
-        #endregion
+
+        /// <summary>
+        /// Each read builds a new command, so a binding gets a fresh instance each time it reads
+        /// the property.
+        /// </summary>
+        public AsyncCommand NavigateToIndividualSkillTraining => GetGotoLearnersPageCommand(TrainingType.VentilationOnly);
+
+        public AsyncCommand NavigateToScenarioTeamTraining => GetGotoLearnersPageCommand(TrainingType.ScenarioWithManikin);
+
+        public AsyncCommand ShowMenu { get; }
+
+        private async Task ShowMenuDialog()
+        {
+            var choice = await _pageDialogService.DisplayActionSheetAsync(null, AppResources.Cancel, null,
+                MenuLabelsAndPageNames.Keys.ToArray());
+
+            // Null covers the sheet being dismissed without a choice; return before the lookup.
+            if (choice == null)
+            {
+                return;
+            }
+
+            // Cancel is not a key, so choosing it falls through without navigating.
+            if (MenuLabelsAndPageNames.TryGetValue(choice, out var pageName))
+            {
+                await NavigationService.TryNavigateAsync(pageName);
+            }
+        }
+
+        private AsyncCommand GetGotoLearnersPageCommand(TrainingType trainingType)
+        {
+            return new AsyncCommand(async () =>
+            {
+                // The session is created before navigating, so a new session exists even when
+                // navigation fails.
+                _sessionManager.CreateNewSession(trainingType);
+
+                await NavigationService.TryNavigateAsync("SelectLearnersPage");
+            });
+        }
+
+        public ImageSource SkillTrainingImageSource { get; }
+
+        public ImageSource ScenarioTrainingImageSource { get; }
+
+        public string SkillTrainingText { get; }
+
+        public string ScenarioTrainingText { get; }
     }
 }
