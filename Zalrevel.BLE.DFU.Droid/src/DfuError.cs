@@ -6,10 +6,6 @@ namespace Zalrevel.BLE.DFU.Droid
     /// </summary>
     class DfuError
     {
-        /// <summary>
-        /// DfuService sets NotificationTarget to this activity, so tapping the update notification
-        /// lands here.
-        /// </summary>
         public DfuError(string deviceAddress, int error, int errorType, string message)
         {
             DeviceAddress = deviceAddress;

@@ -2,6 +2,10 @@ using Android.App;
 
 namespace Zalrevel.BLE.DFU.Droid
 {
+    /// <summary>
+    /// DfuService sets NotificationTarget to this activity, so tapping the update notification
+    /// lands here.
+    /// </summary>
     internal class DfuNotificationActivity : Activity
     {
         protected override void OnCreate(Android.OS.Bundle savedInstanceState)

@@ -32,7 +32,7 @@ namespace Zalrevel.BLE.DFU.Droid
         {
             // For 42 percent on part 1 of 2 this gives "42 % completed(1/2)", with no space before
             // the bracket.
-            return $"{Percent} % completed{"(" + CurrentPart + "/" + PartsTotal}" + ")";
+            return $"{Percent} % completed({CurrentPart}/{PartsTotal})";
         }
     }
 }

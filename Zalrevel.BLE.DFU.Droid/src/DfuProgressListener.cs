@@ -26,28 +26,28 @@ namespace Zalrevel.BLE.DFU.Droid
         {
             base.OnFirmwareValidating(deviceAddress);
             DfuStateChanged?.Invoke(this, new DfuStateChange(DfuState.FirmwareValidating, deviceAddress));
-            global::Zalrevel.BLE.Log.Debug("DfuProgressListener: OnFirmwareValidating:" + deviceAddress, "OnFirmwareValidating");
+            Log.Debug("DfuProgressListener: OnFirmwareValidating:" + deviceAddress, "OnFirmwareValidating");
         }
 
         public override void OnDfuProcessStarting(string deviceAddress)
         {
             base.OnDfuProcessStarting(deviceAddress);
             DfuStateChanged?.Invoke(this, new DfuStateChange(DfuState.ProcessStarting, deviceAddress));
-            global::Zalrevel.BLE.Log.Debug("DfuProgressListener: OnDfuProcessStarting:" + deviceAddress, "OnDfuProcessStarting");
+            Log.Debug("DfuProgressListener: OnDfuProcessStarting:" + deviceAddress, "OnDfuProcessStarting");
         }
 
         public override void OnDfuProcessStarted(string deviceAddress)
         {
             base.OnDfuProcessStarted(deviceAddress);
             DfuStateChanged?.Invoke(this, new DfuStateChange(DfuState.ProcessStarted, deviceAddress));
-            global::Zalrevel.BLE.Log.Debug("DfuProgressListener: OnDfuProcessStarted:" + deviceAddress, "OnDfuProcessStarted");
+            Log.Debug("DfuProgressListener: OnDfuProcessStarted:" + deviceAddress, "OnDfuProcessStarted");
         }
 
         public override void OnEnablingDfuMode(string deviceAddress)
         {
             base.OnEnablingDfuMode(deviceAddress);
             DfuStateChanged?.Invoke(this, new DfuStateChange(DfuState.EnablingDfuMode, deviceAddress));
-            global::Zalrevel.BLE.Log.Debug("DfuProgressListener: OnEnablingDfuMode:" + deviceAddress, "OnEnablingDfuMode");
+            Log.Debug("DfuProgressListener: OnEnablingDfuMode:" + deviceAddress, "OnEnablingDfuMode");
         }
 
         /// <summary>
@@ -58,35 +58,35 @@ namespace Zalrevel.BLE.DFU.Droid
         {
             base.OnError(deviceAddress, error, errorType, message);
             DfuFailed?.Invoke(this, new DfuError(deviceAddress, error, errorType, message));
-            global::Zalrevel.BLE.Log.Debug("DfuProgressListener: OnError:" + deviceAddress + " : " + error + " : " + errorType + " : " + message, "OnError");
+            Log.Debug("DfuProgressListener: OnError:" + deviceAddress + " : " + error + " : " + errorType + " : " + message, "OnError");
         }
 
         public override void OnDeviceDisconnected(string deviceAddress)
         {
             base.OnDeviceDisconnected(deviceAddress);
             DfuStateChanged?.Invoke(this, new DfuStateChange(DfuState.DeviceDisconnected, deviceAddress));
-            global::Zalrevel.BLE.Log.Debug("DfuProgressListener: OnDeviceDisconnected:" + deviceAddress, "OnDeviceDisconnected");
+            Log.Debug("DfuProgressListener: OnDeviceDisconnected:" + deviceAddress, "OnDeviceDisconnected");
         }
 
         public override void OnDeviceDisconnecting(string deviceAddress)
         {
             base.OnDeviceDisconnecting(deviceAddress);
             DfuStateChanged?.Invoke(this, new DfuStateChange(DfuState.DeviceDisconnecting, deviceAddress));
-            global::Zalrevel.BLE.Log.Debug("DfuProgressListener: OnDeviceDisconnecting:" + deviceAddress, "OnDeviceDisconnecting");
+            Log.Debug("DfuProgressListener: OnDeviceDisconnecting:" + deviceAddress, "OnDeviceDisconnecting");
         }
 
         public override void OnDfuAborted(string deviceAddress)
         {
             base.OnDfuAborted(deviceAddress);
             DfuStateChanged?.Invoke(this, new DfuStateChange(DfuState.DfuAborted, deviceAddress));
-            global::Zalrevel.BLE.Log.Debug("DfuProgressListener: OnDfuAborted:" + deviceAddress, "OnDfuAborted");
+            Log.Debug("DfuProgressListener: OnDfuAborted:" + deviceAddress, "OnDfuAborted");
         }
 
         public override void OnDfuCompleted(string deviceAddress)
         {
             base.OnDfuCompleted(deviceAddress);
             DfuStateChanged?.Invoke(this, new DfuStateChange(DfuState.DfuCompleted, deviceAddress));
-            global::Zalrevel.BLE.Log.Debug("DfuProgressListener: OnDfuCompleted:" + deviceAddress, "OnDfuCompleted");
+            Log.Debug("DfuProgressListener: OnDfuCompleted:" + deviceAddress, "OnDfuCompleted");
         }
 
         /// <summary>
@@ -96,14 +96,14 @@ namespace Zalrevel.BLE.DFU.Droid
         {
             base.OnDeviceConnected(deviceAddress);
             DfuStateChanged?.Invoke(this, new DfuStateChange(DfuState.DeviceConnected, deviceAddress));
-            global::Zalrevel.BLE.Log.Debug("DfuProgressListener: OnDeviceConnected:" + deviceAddress, "OnDeviceConnected");
+            Log.Debug("DfuProgressListener: OnDeviceConnected:" + deviceAddress, "OnDeviceConnected");
         }
 
         public override void OnDeviceConnecting(string deviceAddress)
         {
             base.OnDeviceConnecting(deviceAddress);
             DfuStateChanged?.Invoke(this, new DfuStateChange(DfuState.DeviceConnecting, deviceAddress));
-            global::Zalrevel.BLE.Log.Debug("DfuProgressListener: OnDeviceConnecting:" + deviceAddress, "OnDeviceConnecting");
+            Log.Debug("DfuProgressListener: OnDeviceConnecting:" + deviceAddress, "OnDeviceConnecting");
         }
 
         /// <summary>
@@ -114,7 +114,7 @@ namespace Zalrevel.BLE.DFU.Droid
         {
             base.OnProgressChanged(deviceAddress, percent, speed, avgSpeed, currentPart, partsTotal);
             DfuProgressChanged?.Invoke(this, new DfuProgress(deviceAddress, percent, speed, avgSpeed, currentPart, partsTotal));
-            global::Zalrevel.BLE.Log.Debug("DfuProgressListener: OnProgressChanged:" + deviceAddress + " : " + percent + " : " + speed + " : " + avgSpeed + " : " + currentPart + " : " + partsTotal, "OnProgressChanged");
+            Log.Debug("DfuProgressListener: OnProgressChanged:" + deviceAddress + " : " + percent + " : " + speed + " : " + avgSpeed + " : " + currentPart + " : " + partsTotal, "OnProgressChanged");
         }
     }
 }

@@ -9,7 +9,6 @@ using Android.OS;
 
 using Java.Lang;
 
-using Zalrevel.BLE.DFU.Droid;
 using Zalrevel.Dfu.Droid;
 
 namespace Zalrevel.BLE.DFU.Droid
@@ -54,7 +53,7 @@ namespace Zalrevel.BLE.DFU.Droid
 
             // Android 8.0 and later need a notification channel before the service can post its
             // notification.
-            if ((int)Build.VERSION.SdkInt >= (int)BuildVersionCodes.O) DfuServiceInitiator.CreateDfuNotificationChannel(_context);
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.O) DfuServiceInitiator.CreateDfuNotificationChannel(_context);
 
             _initiator = new DfuServiceInitiator(device.Address);
             _initiator.SetPacketsReceiptNotificationsEnabled(true);
@@ -66,7 +65,7 @@ namespace Zalrevel.BLE.DFU.Droid
 
         private void DfuStateChanged(object sender, DfuStateChange stateChange)
         {
-            global::Zalrevel.BLE.Log.Info("DfuStateChange" + stateChange.DfuState, _logData, "DfuStateChanged");
+            Log.Info("DfuStateChange" + stateChange.DfuState, _logData, "DfuStateChanged");
             // Subscribers hear the new state before _dfuState is updated.
             DfuStateChange?.Invoke(this, TranslateDfuState(stateChange.DfuState));
             _dfuState = TranslateDfuState(stateChange.DfuState);
@@ -77,7 +76,7 @@ namespace Zalrevel.BLE.DFU.Droid
             // DfuCompleted and DfuAborted resolve the task here with that state.
             if (_dfuState == BLE.DFU.DfuState.DfuCompleted || _dfuState == BLE.DFU.DfuState.DfuAborted)
                 if (!_dfuOperationTcs.TrySetResult(_dfuState))
-                    global::Zalrevel.BLE.Log.Debug("Unable to set result", "DfuStateChanged");
+                    Log.Debug("Unable to set result", "DfuStateChanged");
         }
 
         /// <summary>
@@ -132,9 +131,7 @@ namespace Zalrevel.BLE.DFU.Droid
                 dfuProgress.Percent,
                 dfuProgress.Speed, dfuProgress.AvgSpeed, module);
             _stateProgress?.Report(Tuple.Create(_dfuState, _dfuProgress));
-            DfuProgress?.Invoke(this,
-                new Zalrevel.BLE.DFU.DfuProgress(dfuProgress.CurrentPart, dfuProgress.PartsTotal, dfuProgress.Percent,
-                    dfuProgress.Speed, dfuProgress.AvgSpeed, module));
+            DfuProgress?.Invoke(this, _dfuProgress);
         }
 
         private void DfuFailed(object sender, DFU.Droid.DfuError dfuError)
@@ -143,23 +140,23 @@ namespace Zalrevel.BLE.DFU.Droid
             // run stay in one log entry.
             if (!_logData.TryAdd("DfuError", dfuError.Message))
             {
-                _logData[("DfuError")] += (";" + dfuError.Message);
+                _logData["DfuError"] += ";" + dfuError.Message;
             }
             if (!_logData.TryAdd("DfuErrorId", dfuError.Error.ToString()))
             {
-                _logData["DfuErrorId"] += (";" + dfuError.Error.ToString());
+                _logData["DfuErrorId"] += ";" + dfuError.Error;
             }
             if (!_logData.TryAdd("DfuErrorType", dfuError.ErrorType.ToString()))
             {
-                _logData["DfuErrorType"] += (";" + dfuError.ErrorType.ToString());
+                _logData["DfuErrorType"] += ";" + dfuError.ErrorType;
             }
-            global::Zalrevel.BLE.Log.Info("DfuFail", _logData, "DfuFailed");
+            Log.Info("DfuFail", _logData, "DfuFailed");
             // TrySetException fails when the task is already settled, such as after completion or
             // timeout.
             if(!_dfuOperationTcs.TrySetException(new DFU.DfuException(dfuError.Message, _device, DFU.DfuOperationMode.FirmwareUpdate)))
-                global::Zalrevel.BLE.Log.Debug("Unable to set exception", "DfuFailed");
+                Log.Debug("Unable to set exception", "DfuFailed");
             else
-                global::Zalrevel.BLE.Log.Debug("_dfuOperationTcs resolved with completed", "DfuFailed");
+                Log.Debug("_dfuOperationTcs resolved with completed", "DfuFailed");
 
             DfuError?.Invoke(this, new DfuErrorEvent(dfuError.Message,_device, DFU.DfuOperationMode.FirmwareUpdate));
         }
@@ -189,7 +186,7 @@ namespace Zalrevel.BLE.DFU.Droid
                 {"FW", _module},
                 {"DeviceName", _device.DisplayName}
             };
-            global::Zalrevel.BLE.Log.Info("DfuStart", _logData, "StartAsync");
+            Log.Info("DfuStart", _logData, "StartAsync");
             // The returned controller is required by Pause and Resume, which fail if called before
             // a start.
             _controller = _initiator.Start(_context, Class.FromType(typeof(DfuService)));
@@ -198,7 +195,7 @@ namespace Zalrevel.BLE.DFU.Droid
             //achieved within the desired timeframe.
             Task.Delay(5 * 60 * 1000).ContinueWith(x =>
             {
-                global::Zalrevel.BLE.Log.Debug("_dfuOperationTcs.Task.Status: {0}", _dfuOperationTcs.Task.Status, "StartAsync");
+                Log.Debug("_dfuOperationTcs.Task.Status: {0}", _dfuOperationTcs.Task.Status, "StartAsync");
                 // Any status other than RanToCompletion, including a failed task, leads to
                 // TrySetException, which leaves an already settled task as it is.
                 if (_dfuOperationTcs.Task.Status != TaskStatus.RanToCompletion)
@@ -207,7 +204,7 @@ namespace Zalrevel.BLE.DFU.Droid
                 }
                 else
                 {
-                    global::Zalrevel.BLE.Log.Debug("_dfuProgress?.ProgressPercent: {0}", _dfuProgress?.ProgressPercent, "StartAsync");
+                    Log.Debug("_dfuProgress?.ProgressPercent: {0}", _dfuProgress?.ProgressPercent, "StartAsync");
                     // The task has already completed here, so TrySetResult leaves it as it is.
                     if (_dfuProgress?.ProgressPercent >= 100)
                     {
@@ -229,13 +226,13 @@ namespace Zalrevel.BLE.DFU.Droid
 
         public void Resume()
         {
-            global::Zalrevel.BLE.Log.Info("DfuResume", _logData, "Resume");
+            Log.Info("DfuResume", _logData, "Resume");
             _controller.Resume();
         }
 
         public void Pause()
         {
-            global::Zalrevel.BLE.Log.Info("DfuPause", _logData, "Pause");
+            Log.Info("DfuPause", _logData, "Pause");
             _controller.Pause();
         }
 
@@ -261,7 +258,7 @@ namespace Zalrevel.BLE.DFU.Droid
                 {"FW", _module},
                 {"DeviceName", _device.DisplayName}
             };
-            global::Zalrevel.BLE.Log.Info("DfuStart", _logData, "Start");
+            Log.Info("DfuStart", _logData, "Start");
             _controller = _initiator.Start(_context, Class.FromType(typeof(DfuService)));
         }
     }
