@@ -16,7 +16,7 @@ namespace NewbornTraining.Common.Models.BusinessLogic
                 return;
             }
 
-            var firstSample = summary.AirwaySamples.First<AirwayStatusSample>();
+            var firstSample = summary.AirwaySamples.First();
 
             // This is a total heuristic, no idea when and why this occurs.
             if (firstSample.TimeStamp < 2000)

@@ -57,7 +57,6 @@ namespace NewbornTraining.Common.Models.Records
         public Feedback Feedback { get; set; }
         public Feedback Improvement { get; set; }
 
-        // === Methods ===
         public static SessionSummary GetDummyData()
         {
             int numberOfSamples = 120;

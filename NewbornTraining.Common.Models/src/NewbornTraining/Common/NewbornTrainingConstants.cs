@@ -5,8 +5,8 @@ namespace NewbornTraining.Common
     public static class NewbornTrainingConstants
     {
         /// <summary>
-        /// Name marks older firmware, but the shown code never reads this factor; SessionSummary
-        /// stores its own VentilationPressureScaleDownFactor per session.
+        /// Old firmware sends pressures scaled by this factor; ManikinDataReceiver scales them down
+        /// by it and stores the factor used with each session.
         /// </summary>
         public const int VentilationPressureScaleDownFactor_OldFirmware = 1000;
         /// <summary>
