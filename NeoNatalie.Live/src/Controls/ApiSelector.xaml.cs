@@ -12,7 +12,7 @@ namespace NeoNatalie.Live.Controls
     public partial class ApiSelector : Grid
     {
         /// <summary>
-        /// The initializes a new instance of the <see cref="ApiSelector"/> class.
+        /// Initializes a new instance of the <see cref="ApiSelector"/> class.
         /// </summary>
         public ApiSelector()
         {

@@ -29,7 +29,7 @@ namespace NeoNatalie.Live.FeedBack
                 case PatientCase.LowHeartRate: case PatientCase.LowHeartRateAndStiffLungs:
                     return AppResources.Low;
                 case PatientCase.Random:
-                    // Case Five deliberately shows an unknown value rather than a localized word.
+                    // Random deliberately shows an unknown value rather than a localized word.
                     return "?";
                 default:
                     throw new Exception($"Missing heart rate text for {patientCase}");
@@ -89,7 +89,7 @@ namespace NeoNatalie.Live.FeedBack
                 
                 // The first letter is lowercased so the hint reads on naturally after the prefix.
                 // For example, "Tilt…" becomes "<prefix> tilt…".
-                baseText = string.Format($"{AppResources.NextTimePrefix} {char.ToLower(baseText[0])}{baseText.Substring(1)}");
+                baseText = $"{AppResources.NextTimePrefix} {char.ToLower(baseText[0])}{baseText.Substring(1)}";
             }
             return baseText;
         }
@@ -226,7 +226,7 @@ namespace NeoNatalie.Live.FeedBack
                     return AppResources.SkillIntroductionPatientCase4;
                 case PatientCase.Random:
                     return AppResources.SkillIntroductionPatientCaseRandom;
-                // None and Five have no tip and throw.
+                // NotSelected has no tip and throws.
                 case PatientCase.NotSelected:
                 default:
                     throw new ArgumentOutOfRangeException(nameof(patientCase), patientCase, null);

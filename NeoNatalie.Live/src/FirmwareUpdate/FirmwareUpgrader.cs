@@ -67,7 +67,7 @@ namespace NeoNatalie.Live.FirmwareUpdate
             _fwUpdater?.Dispose();
             _fwUpdater = _platformFirmwareUpgrader.GetNordicUpdater(manikin.Device);
             _fwUpdater.DfuError += FwUpdater_DfuError;
-            _fwUpdater.DfuProgress += _fwUpdater_DfuProgress;
+            _fwUpdater.DfuProgress += FwUpdater_DfuProgress;
             _fwUpdater.DfuStateChange += FwUpdater_DfuStateChange;
 
             // The updater is started in bootloader mode. The same mode is reported in the
@@ -86,7 +86,7 @@ namespace NeoNatalie.Live.FirmwareUpdate
             // ReSharper disable once DelegateSubtraction
             _fwUpdater.DfuError -= FwUpdater_DfuError;
             // ReSharper disable once DelegateSubtraction
-            _fwUpdater.DfuProgress -= _fwUpdater_DfuProgress;
+            _fwUpdater.DfuProgress -= FwUpdater_DfuProgress;
             // ReSharper disable once DelegateSubtraction
             _fwUpdater.DfuStateChange -= FwUpdater_DfuStateChange;
         }
@@ -99,7 +99,7 @@ namespace NeoNatalie.Live.FirmwareUpdate
             DfuError?.Invoke(this, e.Error);
         }
 
-        private void _fwUpdater_DfuProgress(object sender, DfuProgress progressEvent)
+        private void FwUpdater_DfuProgress(object sender, DfuProgress progressEvent)
         {
             DfuProgressUpdated?.Invoke(this, progressEvent);
         }

@@ -80,17 +80,16 @@ namespace NeoNatalie.Live.Manikin
         /// </summary>
         internal bool RssiBelowForSomeTime(int rssi)
         {
-            var test = 0;
+            var samplesBelow = 0;
             for (var i = 0; i < _lastRssis.Count; i++)
             {
                 if (_lastRssis[i] < rssi)
                 {
-                    test++;
+                    samplesBelow++;
                 }
             }
 
-            var answr = test > _numberOfRssiToKeep / 2;
-            return answr;
+            return samplesBelow > _numberOfRssiToKeep / 2;
         }
 
         public string RssiString => Rssi.ToString();
@@ -115,13 +114,13 @@ namespace NeoNatalie.Live.Manikin
         public bool CloserThan(DiscoveredManikinViewModel otherManikin)
         {
             // Averages must differ by over 10 in either direction before samples are compared.
-            var rssiTest = Math.Abs(Rssi - otherManikin.Rssi) > 10;
-            if (!rssiTest)
+            var averagesDifferEnough = Math.Abs(Rssi - otherManikin.Rssi) > 10;
+            if (!averagesDifferEnough)
             {
                 return false;
             }
 
-            var testvalue = 0;
+            var strongerSamples = 0;
 
             var count = Math.Min(_lastRssis.Count, otherManikin._lastRssis.Count);
             for (var i = 0; i < count; i++)
@@ -130,13 +129,12 @@ namespace NeoNatalie.Live.Manikin
                 // 5 stronger.
                 if (_lastRssis[i] > otherManikin._lastRssis[i] + 5)
                 {
-                    testvalue++;
+                    strongerSamples++;
                 }
             }
 
             // Needs more than 3N/4 hits in integer arithmetic: 4 when N is 5, 7 when N is 9.
-            var answr = testvalue > 3 * _numberOfRssiToKeep / 4;
-            return answr;
+            return strongerSamples > 3 * _numberOfRssiToKeep / 4;
         }
 
         /// <summary>

@@ -27,7 +27,7 @@ namespace NeoNatalie.Live.Manikin
         private ICharacteristic _lungComplianceCharacteristic;
         private ICharacteristic _ventilationPressureCharacteristic;
         private ICharacteristic _ventilationVolumeCharacteristic;
-        private ICharacteristic _eventCharacteristics;
+        private ICharacteristic _eventsCharacteristic;
         private BLEConstants _bleConstants;
 
         public Manikin(IDevice device) => Device = device;
@@ -90,7 +90,7 @@ namespace NeoNatalie.Live.Manikin
 
                 // Pause between BLE operations: 300 ms on Android, 50 ms elsewhere. Removing the
                 // delays between requests can make them fail.
-                var bleDelay = Xamarin.Forms.Device.RuntimePlatform == "Android" ? 300 : 50;
+                var bleDelay = Xamarin.Forms.Device.RuntimePlatform == Xamarin.Forms.Device.Android ? 300 : 50;
                 await Task.Delay(bleDelay);
 
                 var service = await Device.GetServiceAsync(_bleConstants.NeoNataliePlusService);
@@ -110,13 +110,13 @@ namespace NeoNatalie.Live.Manikin
                 _ventilationVolumeCharacteristic =
                     await service.GetCharacteristicAsync(_bleConstants.VentilationVolumeCharacteristic);
 
-                _eventCharacteristics = await service.GetCharacteristicAsync(_bleConstants.EventsCharacteristic);
+                _eventsCharacteristic = await service.GetCharacteristicAsync(_bleConstants.EventsCharacteristic);
 
                 Log.Debug("Found event data characteristic", nameof(ConnectAndSubscribeToDataAsync));
 
                 await Task.Delay(bleDelay);
 
-                await _eventCharacteristics.StartUpdatesAsync();
+                await _eventsCharacteristic.StartUpdatesAsync();
                 await Task.Delay(bleDelay);
 
                 await _ventilationPressureCharacteristic.StartUpdatesAsync();
@@ -173,11 +173,11 @@ namespace NeoNatalie.Live.Manikin
             // separate heart-rate and lung-compliance characteristics.
             if (Firmware >= BLEConstants.FirstVersionWithPatientCaseSelection)
             {
-                var case1 = GetManikinPatientCase(challenge.ActualPatientCase);
+                var manikinPatientCase = GetManikinPatientCase(challenge.ActualPatientCase);
 
                 await _commandCharacteristic.WriteAsync(new[]
                 {
-                    (byte) BLEConstants.Communication.ManikinCommand.SelectPatientCase, (byte) case1
+                    (byte) BLEConstants.Communication.ManikinCommand.SelectPatientCase, (byte) manikinPatientCase
                 });
             }
             else
@@ -237,12 +237,12 @@ namespace NeoNatalie.Live.Manikin
 
         public Task KillBaby()
         {
-            return WriteCommand(BLEConstants.Communication.ManikinCommand.VentilationEffectToggle, 1);
+            return WriteCommand(BLEConstants.Communication.ManikinCommand.VentilationEffectToggle, (byte) BLEConstants.Communication.VentilationEffectCommand.Disable);
         }
 
         public Task UndoKillBaby()
         {
-            return WriteCommand(BLEConstants.Communication.ManikinCommand.VentilationEffectToggle, 2);
+            return WriteCommand(BLEConstants.Communication.ManikinCommand.VentilationEffectToggle, (byte) BLEConstants.Communication.VentilationEffectCommand.Enable);
         }
 
         private void _device_CharacteristicChanged(object sender, CharacteristicReadEventArgs e)
@@ -317,7 +317,7 @@ namespace NeoNatalie.Live.Manikin
                 case BLEConstants.Communication.ManikinResponse.HeartRate:
                     // Heart rate is a 16-bit value at bytes 1 and 2, read in the platform's byte
                     // order.
-                    HeartRateReceived?.Invoke(this, (int) BitConverter.ToUInt16(data, 1));
+                    HeartRateReceived?.Invoke(this, BitConverter.ToUInt16(data, 1));
                     break;
                 case BLEConstants.Communication.ManikinResponse.AirwayStatus:
                     AirwayStatusReceived?.Invoke(this, new ManikinAirwayStatus(data));
@@ -344,7 +344,7 @@ namespace NeoNatalie.Live.Manikin
             // Each byte maps to one char. For example, bytes "1.4.2" yield Version 1.4.2; a string
             // that is not a valid version throws.
             string value = data.Characteristic.Value.Aggregate(string.Empty,
-                (current, b) => current + ((char) b).ToString());
+                (current, b) => current + (char) b);
 
             return new Version(value);
         }

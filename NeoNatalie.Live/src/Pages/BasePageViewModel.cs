@@ -53,8 +53,7 @@ namespace NeoNatalie.Live.Pages
         /// </summary>
         private void OnPageTimedOut(object sender, EventArgs e)
         {
-            var task = NavigationService.GoBackToRootAsync();
-            task.SafeFireAndForget();
+            NavigationService.GoBackToRootAsync().SafeFireAndForget();
         }
 
         protected INavigationService NavigationService { get; }

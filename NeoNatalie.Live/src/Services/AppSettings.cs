@@ -107,7 +107,7 @@ namespace NeoNatalie.Live.Services
 
         public PageTimeoutType PageTimeoutType
         {
-            get => (PageTimeoutType)Preferences.Get(nameof(PageTimeoutType), 0);
+            get => (PageTimeoutType)Preferences.Get(nameof(PageTimeoutType), (int)PageTimeoutType.Never);
             set => Preferences.Set(nameof(PageTimeoutType), (int)value);
         }
 

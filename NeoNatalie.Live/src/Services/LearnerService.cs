@@ -28,13 +28,13 @@ namespace NeoNatalie.Live.Services
             if ((await _learnersRepository.GetAllLearnersForOwner(ownerId)).Any())
                 return;
 
-            var newbornLearner = new Learner
+            var guestLearner = new Learner
             {
                 Name = AppResources.Guest,
                 LearnerId = Guid.NewGuid(),
                 Owner = ownerId
             };
-            await _learnersRepository.SaveLearner(newbornLearner);
+            await _learnersRepository.SaveLearner(guestLearner);
         }
 
         public Task<List<Learner>> GetAllLearnersForCurrentUser()
@@ -118,7 +118,7 @@ namespace NeoNatalie.Live.Services
                     case PatientCase.LowHeartRateAndStiffLungs:
                         learner.LastTrainingLevelFour = completedAt;
                         break;
-                    // All is accepted but stamps no level; the learner is still saved unchanged.
+                    // NotSelected is accepted but stamps no level; the learner is still saved unchanged.
                     case PatientCase.NotSelected:
                         break;
                     default:

@@ -52,9 +52,9 @@ public class ScenarioDescriptionService
             return string.Empty;
 
         // The lookup ignores owner, so the first match for the id is used.
-        var dbEntries = (await _scenarioRepository.GetAllWhere(dbo => dbo.UserScenarioId == id.Value)).FirstOrDefault();
+        var dbEntry = (await _scenarioRepository.GetAllWhere(dbo => dbo.UserScenarioId == id.Value)).FirstOrDefault();
 
-        return dbEntries?.Title ?? string.Empty;
+        return dbEntry?.Title ?? string.Empty;
     }
 
     #region Save disable can disable

@@ -1,6 +1,7 @@
 using NeoNatalie.Live.Manikin;
 using NeoNatalie.Live.Manikin.Models;
 using NeoNatalie.Live.Services;
+using NewbornTraining.Common;
 using NewbornTraining.Common.Models.BusinessLogic;
 using NewbornTraining.Common.Models.Enums;
 using NewbornTraining.Common.Models.Records;
@@ -50,7 +51,7 @@ namespace NeoNatalie.Live.Session
 
         private void PrepareScaling()
         {
-            _scaleDownFactor = _manikin.HasOldFirmWare ? 1000 : 1;
+            _scaleDownFactor = _manikin.HasOldFirmWare ? NewbornTrainingConstants.VentilationPressureScaleDownFactor_OldFirmware : 1;
             // Stored with the session so readers know how the pressures were scaled.
             _session.VentilationPressureScaleDownFactor = _scaleDownFactor;
         }
@@ -159,19 +160,19 @@ namespace NeoNatalie.Live.Session
         private void ManikinOnSessionResultReceived(object sender, ManikinSessionSummary summary)
         {
             VentilationTrainingSummary ventilationTrainingSummary = new VentilationTrainingSummary {
-                VentilationRate = (int)summary.VentilationRate,
-                VentilationTime = (int)summary.VentilationTimeFirstMinute,
-                NumberOfValidVentilations = (int)summary.NumberOfValidVentilations,
-                NumberOfVentilationAttempts = (int)summary.NumberOfVentilationAttempts,
-                NumberOfTooHighPressureVentilationsSecondPhase = (int)summary.NumberOfTooHighPressureVentilationsSecondPhase,
-                NumberOfTooLowPressureVentilationsFirstPhase = (int)summary.NumberOfTooLowPressureVentilationsFirstPhase,
-                NumberOfTooLowPressureVentilationsSecondPhase = (int)summary.NumberOfTooLowPressureVentilationsSecondPhase,
-                PercentOfValidVentilations = (int)summary.PercentOfValidVentilations,
-                RatioOfVentilationTime = (int)summary.RatioOfVentilationTime,
-                TotalTimeUsedInSession = (int)summary.TotalTimeUsedInSession,
-                RatioOfVentilationAttemptsWithoutHeadTilt = (int)summary.RatioOfVentilationAttemptsWithoutHeadTilt,
-                RatioOfVentilationsWithTooLowPressure = (int)summary.RatioOfVentilationsWithTooLowPressure,
-                NumberOfVentilationAttemptsWithHeadTiltFail = (int)summary.NumberOfVentilationAttemptsWithHeadTiltFail,
+                VentilationRate = summary.VentilationRate,
+                VentilationTime = summary.VentilationTimeFirstMinute,
+                NumberOfValidVentilations = summary.NumberOfValidVentilations,
+                NumberOfVentilationAttempts = summary.NumberOfVentilationAttempts,
+                NumberOfTooHighPressureVentilationsSecondPhase = summary.NumberOfTooHighPressureVentilationsSecondPhase,
+                NumberOfTooLowPressureVentilationsFirstPhase = summary.NumberOfTooLowPressureVentilationsFirstPhase,
+                NumberOfTooLowPressureVentilationsSecondPhase = summary.NumberOfTooLowPressureVentilationsSecondPhase,
+                PercentOfValidVentilations = summary.PercentOfValidVentilations,
+                RatioOfVentilationTime = summary.RatioOfVentilationTime,
+                TotalTimeUsedInSession = summary.TotalTimeUsedInSession,
+                RatioOfVentilationAttemptsWithoutHeadTilt = summary.RatioOfVentilationAttemptsWithoutHeadTilt,
+                RatioOfVentilationsWithTooLowPressure = summary.RatioOfVentilationsWithTooLowPressure,
+                NumberOfVentilationAttemptsWithHeadTiltFail = summary.NumberOfVentilationAttemptsWithHeadTiltFail,
                 SessionTimedOut = summary.SessionTimedOut,
             };
 

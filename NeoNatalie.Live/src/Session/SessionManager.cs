@@ -59,7 +59,7 @@ namespace NeoNatalie.Live.Session
         public void CreateNewSession(TrainingType trainingType)
         {
             SelectedTrainingType = trainingType;
-            // Manikin sessions default to the Stabilize case; training without a manikin has no
+            // Manikin sessions default to the Normal case; training without a manikin has no
             // challenge.
             SelectedPatientCase = ManikinIsRelevant ? PatientCase.Normal : PatientCase.NotSelected;
             SelectedScenarioDescription = null;

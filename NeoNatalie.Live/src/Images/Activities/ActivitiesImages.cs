@@ -64,12 +64,12 @@ namespace NeoNatalie.Live.Images.Activities
 					return CheckAirway;
 				case ActionType.CallForHelp:
 					return CallForHelp;
-				// Enum names and property names differ here and for
-				// OpenMouthAndCheckForAbnormalities, so match by case, not by name.
 				case ActionType.AlternativeAirway:
 					return AlternativeAirway;
 				case ActionType.IncreasePressure:
 					return IncreasePressure;
+				// OpenTheMouth and its OpenMouth picture differ in name, so match by case, not by
+				// name.
 				case ActionType.OpenTheMouth:
 					return OpenMouth;
 				case ActionType.RepositionHead:

@@ -31,7 +31,7 @@ namespace NeoNatalie.Live.Pages.Training
 
             SelectedLearnerHeader = learnerService.GetLearnersHeader();
 
-            // NotSet means no case was chosen, and SelectedPatientCase then stays null.
+            // NotSelected means no case was chosen, and SelectedPatientCase then stays null.
             if (sessionManager.SelectedPatientCase != NewbornTraining.Common.Models.Enums.PatientCase.NotSelected)
             {
                 SelectedPatientCase = new PatientCaseControlViewModel(sessionManager.IsScenarioSession, sessionManager.SelectedPatientCase);
@@ -69,7 +69,7 @@ namespace NeoNatalie.Live.Pages.Training
         /// </summary>
         public override PageTimeoutType PageTimeoutType => IsScenarioSession ? PageTimeoutType.Slow : PageTimeoutType.Quick;
 
-        protected virtual void OnManikinDisconnected(object a, string e)
+        protected virtual void OnManikinDisconnected(object sender, string errorMessage)
         {
             Log.Debug("OnManikinDisconnected at BaseTrainingPageViewModel");
 

@@ -74,8 +74,8 @@ namespace NeoNatalie.Live.Storage.Local
 	    {
 		    var dbo = ToDbo(content);
 		    dbo.Updated = Now();
-		    // A record that was already synced becomes Modified so the edit is uploaded again,
-		    // while Pending, Modified and RemovedByUser keep their state.
+		    // A record that was already synced becomes UpdatedLocally so the edit is uploaded again,
+		    // while NotPosted, UpdatedLocally and Disabled keep their state.
 		    dbo.CloudStatus = existingDbo.CloudStatus == CloudStatus.Synced ? CloudStatus.UpdatedLocally : existingDbo.CloudStatus;
 		    return await _connection.UpdateAsync(dbo) == 1;
 	    }
@@ -85,7 +85,7 @@ namespace NeoNatalie.Live.Storage.Local
 		    var dbo = ToDbo(content);
 		    dbo.Updated = Now();
 		    // Server data is taken as already synced, except a record the server reports as
-		    // disabled, which is kept as RemovedByUser. InsertOrReplace creates the row or
+		    // disabled, which is marked Disabled. InsertOrReplace creates the row or
 		    // overwrites the local one.
 		    dbo.CloudStatus = dbo.Disabled != null ? CloudStatus.Disabled : CloudStatus.Synced;
 		    return await _connection.InsertOrReplaceAsync(dbo) == 1;
@@ -98,7 +98,7 @@ namespace NeoNatalie.Live.Storage.Local
 		    foreach (var item in items)
 		    {
 			    item.Owner = newOwner;
-			    // Reassigned rows go back to Pending so they are uploaded again under the new
+			    // Reassigned rows go back to NotPosted so they are uploaded again under the new
 			    // owner. Returns the number of rows updated, which is 0 when no row matches.
 			    item.CloudStatus = CloudStatus.NotPosted;
 		    }
@@ -136,7 +136,7 @@ namespace NeoNatalie.Live.Storage.Local
 		    var dbo = await _connection.FindAsync<TD>(id);
 		    if (dbo == null)
 			    return false;
-		    // Only Pending records can be disabled. An unknown id returns false.
+		    // Only NotPosted records can be disabled. An unknown id returns false.
 		    return dbo.CloudStatus == CloudStatus.NotPosted;
 	    }
 

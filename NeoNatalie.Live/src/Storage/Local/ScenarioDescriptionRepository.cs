@@ -19,9 +19,9 @@ namespace NeoNatalie.Live.Storage.Local
         {
         }
 
-        protected override Guid GetId(CustomScenarioDescription session)
+        protected override Guid GetId(CustomScenarioDescription scenario)
         {
-            return session.UserScenarioId;
+            return scenario.UserScenarioId;
         }
 
         public async Task<List<CustomScenarioDescription>> GetRelevantScenariosForOwner(Guid owner)

@@ -22,9 +22,9 @@ namespace NeoNatalie.Live.Storage.Local
 
         public async Task<SessionSummary> GetSummaryById(Guid sessionId)
         {
-            SessionDbo storageWrapper = await GetById(sessionId);
+            SessionDbo sessionDbo = await GetById(sessionId);
             // Instance is deserialized from the stored blob each time it is read.
-            return storageWrapper.Instance;
+            return sessionDbo.Instance;
         }
 
         public Task DeleteSessionById(Guid sessionId)

@@ -17,13 +17,11 @@ namespace NeoNatalie.Live.Pages.ActionMenu.CustomScenarios
         public ScenarioViewModel(CustomScenarioDescription scenario)
         {
             ScenarioDescription = scenario;
-            var title = scenario.Title;
             // Scenarios made by AddScenarioClicked set neither title nor text, so both stay null.
-            _originalTitle = title;
-            Title = title;
+            _originalTitle = scenario.Title;
+            Title = scenario.Title;
 
-            var text = scenario.Text;
-            _originalText = text;
+            _originalText = scenario.Text;
             Text = scenario.Text;
         }
 

@@ -35,12 +35,11 @@ namespace NeoNatalie.Live.Pages.ActionMenu.Learners
         {
             // A fresh id and the current user as owner are set here so the edit page receives a
             // trainee that already belongs to this instructor.
-            var l = new Learner
+            return EditLearnerClicked(new LearnerViewModel(new Learner
             {
                 LearnerId = Guid.NewGuid(),
                 Owner = _appSettings.LastUserId
-            };
-            return EditLearnerClicked(new LearnerViewModel(l));
+            }));
         }
 
         /// <summary>

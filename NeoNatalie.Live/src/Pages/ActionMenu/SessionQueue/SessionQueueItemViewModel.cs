@@ -23,8 +23,7 @@ namespace NeoNatalie.Live.Pages.ActionMenu.SessionQueue
             // late update and the thread.
             System.Threading.Tasks.Task.Run(async () =>
             {
-                var scenarioTitle = await scenarioDescriptionService.GetScenarioTitleById(summary.UserScenarioId);
-                ScenarioTitle = scenarioTitle;
+                ScenarioTitle = await scenarioDescriptionService.GetScenarioTitleById(summary.UserScenarioId);
                 RaisePropertyChanged(nameof(ScenarioTitle));
             }).SafeFireAndForget();
             SessionId = summary.SessionId;

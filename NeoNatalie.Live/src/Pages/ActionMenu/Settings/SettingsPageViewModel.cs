@@ -39,10 +39,10 @@ namespace NeoNatalie.Live.Pages.ActionMenu.Settings
             _storageSync = storageSync;
             _settings = settings;
 
-            ApiSelectorViewModelViewModel = apiSelectorViewModel;
+            ApiSelectorViewModel = apiSelectorViewModel;
             LoginCommand = new AsyncCommand(Login);
             LogoutCommand = new AsyncCommand(Logout);
-            HiddenFeatureTapped = new Command(OnHiddenFeatureTabbed);
+            HiddenFeatureTapped = new Command(OnHiddenFeatureTapped);
             // Starts visible when test mode is already stored, so the tap sequence is only needed
             // the first time.
             HiddenFeatureEnabled = _settings.IsInTestMode;
@@ -88,7 +88,7 @@ namespace NeoNatalie.Live.Pages.ActionMenu.Settings
         public string ShowHeartRateText { get; }
         public bool HiddenFeatureEnabled { get; private set; }
 
-        public ApiSelectorViewModel ApiSelectorViewModelViewModel { get; set; }
+        public ApiSelectorViewModel ApiSelectorViewModel { get; set; }
 
         public bool DoShowHeartRate
         {
@@ -212,7 +212,7 @@ namespace NeoNatalie.Live.Pages.ActionMenu.Settings
             return _storageSync.SynchronizeAllAsync();
         }
 
-        private void OnHiddenFeatureTabbed()
+        private void OnHiddenFeatureTapped()
         {
             // The counter is compared before it increments, so the first seven taps return early
             // and the eighth enables the hidden feature. The counter is never reset, so every

@@ -20,8 +20,7 @@ namespace NeoNatalie.Live.Pages.Training.T1_SelectLearners
             if (BindingContext is SelectLearnersPageViewModel vm)
             {
                 var selectedLearner = e.Item as LearnerViewModel;
-                // Not awaited, so the tap handler returns before the toggle completes.
-                vm.ToggleSelectedLearnerAsync(selectedLearner);
+                vm.ToggleSelectedLearner(selectedLearner);
             }
         }
     }

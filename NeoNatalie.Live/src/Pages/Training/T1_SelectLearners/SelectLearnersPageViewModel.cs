@@ -103,16 +103,15 @@ namespace NeoNatalie.Live.Pages.Training.T1_SelectLearners
 			{
 				// Matches only names that begin with the search text, ignoring case, so "an" finds
 				// "Anna" but not "Joanna".
-				var learners = _allLearners
+				Learners = _allLearners
 					.Where(l => l.Name.StartsWith(SearchText, StringComparison.OrdinalIgnoreCase))
 					.ToList();
-				Learners = learners;
 			}
 			RaisePropertyChanged(nameof(Learners));
 		}
 
 		//----------------------------------
-		public void ToggleSelectedLearnerAsync(LearnerViewModel toggledLearner)
+		public void ToggleSelectedLearner(LearnerViewModel toggledLearner)
 		{
 			// The new state is read before the single-select reset, so clicking the learner who is
 			// already selected leaves nobody selected.

@@ -10,7 +10,6 @@ namespace NeoNatalie.Live.Pages.Training.T2_Connection
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ConnectionPage : BaseContentPage
     {
-        // Constructor
         public ConnectionPage (SessionManager sessionManager)
         {
             SetupSafeInsets();

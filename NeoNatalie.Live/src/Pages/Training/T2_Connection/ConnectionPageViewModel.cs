@@ -110,7 +110,7 @@ namespace NeoNatalie.Live.Pages.Training.T2_Connection {
             StopConnecting();
         }
 
-        public override void OnBackNavigation(INavigationParameters a) {
+        public override void OnBackNavigation(INavigationParameters parameters) {
             // Leaving a scenario session by back navigation replaces it with a new resuscitation
             // training session.
             if (_sessionManager.IsScenarioSession) {

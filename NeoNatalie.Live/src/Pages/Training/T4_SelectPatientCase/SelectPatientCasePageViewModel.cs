@@ -27,7 +27,7 @@ namespace NeoNatalie.Live.Pages.Training.T4_SelectPatientCase
             _pageDialogService = pageDialogService;
             _learnerService = learnerService;
 
-            // Scenario sessions leave out CodeStop; every other case gets a control view model,
+            // Scenario sessions leave out Random; every other case gets a control view model,
             // built once here, so the list is fixed for the page's lifetime.
             PatientCaseControlViewModels = PatientCaseChallengeResolver.AllPatientCases
                 .Where(p => p != PatientCase.Random || !IsScenarioSession)

@@ -47,7 +47,7 @@ namespace NeoNatalie.Live.Pages.Training.T5_Scenario
             
             // Seven top actions give each button a quarter of the screen height split seven ways.
             // For example, an 840-unit screen gives 840 / 28 = 30.
-            var btnHeight = App.ScreenHeight / (4.0 * topActionsList.Count());
+            var btnHeight = App.ScreenHeight / (4.0 * topActionsList.Length);
             // Half the width minus 2.5 button heights. With a width of 400 and btnHeight 30, that
             // is 200 - 75 = 125.
             var maxAllowedButtonWidth = App.ScreenWidth / 2.0 - btnHeight * 2.5;

@@ -21,8 +21,7 @@ namespace NeoNatalie.Live.Pages.Training.T5_Skill
             _navigationService = navigationService;
             // The resource text is appended directly, with no separator added here.
             NameYouHaveSelected = learnerService.ParticipantNames + AppResources.YouHaveSelected;
-            var patientCase = _sessionManager.SelectedPatientCase;
-            PatientCaseHintText = TextResolver.GetPatientCaseTip(patientCase);
+            PatientCaseHintText = TextResolver.GetPatientCaseTip(_sessionManager.SelectedPatientCase);
         }
 
         public override void OnNavigatedTo(INavigationParameters parameters)

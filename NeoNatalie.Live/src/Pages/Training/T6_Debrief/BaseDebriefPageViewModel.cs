@@ -149,7 +149,7 @@ namespace NeoNatalie.Live.Pages.Training.T6_Debrief
         /// <summary>
         /// Overridden empty so a disconnect on the debrief keeps the results on screen.
         /// </summary>
-        protected override void OnManikinDisconnected(object a, string e)
+        protected override void OnManikinDisconnected(object sender, string errorMessage)
         { } // Do not navigate away 
     }
 }

@@ -22,7 +22,7 @@ namespace NeoNatalie.Live.Pages.Training.T6_Debrief
             InitializeComponent();
         }
 
-        async void StopSoundEffectFrameTabbed(object sender, EventArgs e)
+        async void StopSoundEffectFrameTapped(object sender, EventArgs e)
         {
             // Awaited so that the opacity reset below runs only after the 350 ms fade to fully
             // transparent finishes.

@@ -28,10 +28,9 @@ namespace NeoNatalie.Live.Pages.Training.T5_Scenario.Components
 			icon.HorizontalOptions = LayoutOptions.Start;
 			stackLayout.Children.Add(icon);
 
-			var activityDescription = TextResolver.GetActionDescription(activityType);
 			var actionLabel = new Label
 			{
-				Text = activityDescription,
+				Text = TextResolver.GetActionDescription(activityType),
 				VerticalTextAlignment = TextAlignment.Center,
 				HorizontalOptions = LayoutOptions.FillAndExpand,
 				FontSize = fontSize,

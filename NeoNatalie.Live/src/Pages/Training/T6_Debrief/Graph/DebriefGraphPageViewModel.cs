@@ -59,8 +59,7 @@ namespace NeoNatalie.Live.Pages.Training.T6_Debrief.Graph
             // Example: a 400-wide phone screen minus 2 × 10 gives a width of 380, and 380 / 1.618
             // gives a height of 234.
             GraphWidth = (int) App.ScreenWidth - 2 * horizontalOffset;
-            var height = (int)(GraphWidth / 1.618); // Golden ratio, holy golden ratio!
-            GraphHeight = height;
+            GraphHeight = (int)(GraphWidth / 1.618); // Golden ratio, holy golden ratio!
             RaisePropertyChanged(nameof(GraphWidth));
             RaisePropertyChanged(nameof(GraphHeight));
             GraphModel.InvalidatePlot(false);
@@ -107,9 +106,8 @@ namespace NeoNatalie.Live.Pages.Training.T6_Debrief.Graph
                 // as Duration.
                 var horizontalOffset = scenarioAction.TimeStamp * scaleFactor;
 
-                var startLeft = horizontalOffset;
                 _iconsLayout.Children.Add(new BoxView { BackgroundColor = Color.Black },
-                    new Rectangle(startLeft, 0, 1, height), AbsoluteLayoutFlags.None);
+                    new Rectangle(horizontalOffset, 0, 1, height), AbsoluteLayoutFlags.None);
 
                 // Centres the icon on its tick line, so an icon at time 0 extends left of the
                 // layout origin.

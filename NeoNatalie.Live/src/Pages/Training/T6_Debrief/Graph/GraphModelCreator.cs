@@ -161,31 +161,28 @@ namespace NeoNatalie.Live.Pages.Training.T6_Debrief.Graph
 
             RectangleAnnotation MakeAnnotation(int startTimeStamp, CombinedAirwayStatus newStatus)
             {
-                var startTimestampToAxisValue = TimestampToAxisValue(startTimeStamp);
-                var combinedAirwayStatusAnnotationRectangle = new RectangleAnnotation
+                return new RectangleAnnotation
                 {
                     Text = TextResolver.GetAirwayStatusAnnotation(newStatus),
                     Fill = Plotting.GetColorForAirwayStatus(newStatus),
-                    MinimumX = startTimestampToAxisValue,
+                    MinimumX = TimestampToAxisValue(startTimeStamp),
                     MinimumY = yAxis.Minimum,
                     MaximumY = yAxis.Maximum,
                     XAxisKey = xAxis.Key,
                     YAxisKey = yAxis.Key,
                 };
-                return combinedAirwayStatusAnnotationRectangle;
             }
             void CloseAnnotation(double endTime)
             {
                 annotation.MaximumX = endTime;
-                // Despite its name this is the horizontal midpoint of the band, used as the
-                // label's x value.
-                var textY = annotation.MinimumX + (annotation.MaximumX - annotation.MinimumX)/2;
+                // The horizontal midpoint of the band, used as the label's x value.
+                var textX = annotation.MinimumX + (annotation.MaximumX - annotation.MinimumX)/2;
                 var baseY = 100;
                 // Labels step upward by 10 across six levels, 100 to 150 in heart-rate units, so
                 // labels on neighbouring bands don't overlap. The seventh label returns to 100.
                 var offset = 1.0 * (addedAnnotations % 6) * 10;
                 var yTextPosition = baseY + offset;
-                annotation.TextPosition = new DataPoint(textY, yTextPosition);
+                annotation.TextPosition = new DataPoint(textX, yTextPosition);
                 model.Annotations.Add(annotation);
                 addedAnnotations++;
             }
