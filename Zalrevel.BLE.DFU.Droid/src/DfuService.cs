@@ -15,7 +15,7 @@ namespace Zalrevel.BLE.DFU.Droid
     internal class DfuService : DfuBaseService
     {
         /// <summary>
-        /// IsDebug returns false for the base service.
+        /// The update service runs without debug output.
         /// </summary>
         protected override bool IsDebug => false;
         protected override Class NotificationTarget => Class.FromType(typeof(DfuNotificationActivity));
